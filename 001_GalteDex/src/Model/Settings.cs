@@ -1,0 +1,13 @@
+using AbCommons.Models;
+using Attributes = AbCommons.Attributes;
+
+namespace GalteDex.Model
+{
+    /// <summary>
+    /// Only adds a typed loader over the generic loader in BaseSettings.
+    /// </summary>
+    public class Settings : BaseSettings
+    {
+        public static Settings Load(string filePath) => Load<Settings>(filePath);
+    }
+}

@@ -1,0 +1,105 @@
+using System.Diagnostics;
+using System.IO;
+using System.Windows.Input;
+using AbCommons.Helper;
+using AbLanguage.Model;
+using KKCore;
+using YouTubeSongDownloader.ViewModel.ValueObjects;
+using static YouTubeSongDownloader.ViewModel.ViewModels.MainViewModel;
+
+namespace YouTubeSongDownloader.ViewModel.Commands
+{
+    /// <summary>
+    /// Opens the companion player with the current language and both download folders, optionally
+    /// with the files of one item first.
+    /// </summary>
+    public class OpenGalteDexCommand : ICommand
+    {
+        public void Execute(object parameter)
+        {
+            if (DebugHelper.IsDesignTime())
+            {
+                return;
+            }
+
+            // Any parameter that is not a download item, including null, opens just the folders.
+            if (parameter is DownloadItemValueObject item)
+            {
+                OpenItem(item);
+            }
+            else
+            {
+                OpenMusicFolder();
+            }
+        }
+
+        private void OpenMusicFolder()
+        {
+            // Arguments are the language name followed by the quoted music folder and video
+            // folder.
+            Process.Start(
+                Getpath(),
+                AbLanguage.LanguageHelper.Instance.SelectedLanguage.LanguageName + " \"" +
+                Instance.Settings.MusicDownloadFolder + "\" " + "\"" +
+                Instance.Settings.VideoDownloadFolder + "\" ");
+        }
+
+        private void OpenItem(DownloadItemValueObject item)
+        {
+            try
+            {
+                string additionalFiles = string.Empty;
+                // Only files still on disk are passed; each is quoted so paths with spaces stay
+                // one argument.
+                foreach (string fileName in item.FinalFiles)
+                {
+                    if (File.Exists(fileName))
+                    {
+                        additionalFiles = additionalFiles + " \"" + fileName + "\"";
+                    }
+                }
+
+                // The argument order is language, item files, then the two folders.
+                Process.Start(
+                    Getpath(),
+                    AbLanguage.LanguageHelper.Instance.SelectedLanguage.LanguageName + additionalFiles +
+                    " \"" + Instance.Settings.MusicDownloadFolder + "\" " + "\"" +
+                    Instance.Settings.VideoDownloadFolder + "\"");
+            }
+            catch
+            {
+                //If this goes wrong... Thats OK :)
+            }
+
+            // Runs even when the item launch above throws, so a second player launch follows the
+            // first.
+            OpenMusicFolder();
+        }
+
+        /// <summary>
+        /// In debug mode the bare file name is used and resolved against the working directory;
+        /// otherwise the path is built under the common application data folder.
+        /// </summary>
+        private string Getpath()
+        {
+            var filePath = "GalteDex2.exe";
+
+            if (!AbstractApplication.Information.DebugMode)
+            {
+                filePath =
+                    System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) +
+                    "\\Obrotia\\" + AbstractApplication.Information.AppName + "\\Program\\" + filePath;
+            }
+
+            AbLog.Log.Info(filePath);
+            return filePath;
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public event System.EventHandler CanExecuteChanged;
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Windows.Input;
+using AbCommons.Helper;
+using KKCore.ViewModel.Commands;
+using KKCore.ViewModel.ValueObjects.Hierachie;
+using KKCore.ViewModel.ValueObjects.Hierachie.ValueObjects;
+using YouTubeSongDownloader.Model.StateMaschiene;
+using YouTubeSongDownloader.ViewModel.ValueObjects;
+using YouTubeSongDownloader.ViewModel.ViewModels;
+using static YouTubeSongDownloader.ViewModel.ViewModels.MainViewModel;
+using JsonException = PrideTia.Exceptions.JsonException;
+using AbDownloader.Core;
+
+namespace YouTubeSongDownloader.ViewModel.Commands
+{
+    /// <summary>
+    /// Pauses a running download, or starts or resumes it in any other state.
+    /// </summary>
+    public class TogglePauseResumeDownloadCommand : ICommand
+    {
+        public void Execute(object parameter)
+        {
+            if (DebugHelper.IsDesignTime())
+            {
+                return;
+            }
+
+            if (parameter == null)
+            {
+                return;
+            }
+
+            // The parameter is the download itself, not its value object wrapper.
+            var downloadItem = (IDownloadItem) parameter;
+
+            if (downloadItem.State.State == DownloadState.Downloading)
+            {
+                // Blocks the calling thread for up to 5000 ms while the download stops.
+                downloadItem.StopAndWait(5000);
+            }
+            else
+            {
+                downloadItem.DownloadAsync();
+            }
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public event EventHandler CanExecuteChanged
+        {
+            add => CommandManager.RequerySuggested += value;
+            remove => CommandManager.RequerySuggested -= value;
+        }
+    }
+}
