@@ -44,6 +44,17 @@ namespace Tests.Support
             return file;
         }
 
+        /// <summary>A test pattern with a tone; video or audio may be left out.</summary>
+        public static string Clip(string file, int width = 160, int height = 120, bool video = true, bool audio = true, double seconds = 1)
+        {
+            string length = seconds.ToString(CultureInfo.InvariantCulture);
+            string inputs = (video ? $"-f lavfi -i testsrc=duration={length}:size={width}x{height}:rate=10 " : string.Empty)
+                + (audio ? $"-f lavfi -i sine=duration={length} " : string.Empty);
+            string codecs = (video ? "-c:v libx264 -pix_fmt yuv420p " : string.Empty) + (audio ? (file.EndsWith(".mp3") ? "-c:a libmp3lame " : "-c:a aac ") : string.Empty);
+            Ffmpeg($"{inputs}{codecs}-shortest \"{file}\"");
+            return file;
+        }
+
         public static double MeanVolume(string file)
         {
             string output = Ffmpeg($"-i \"{file}\" -af volumedetect -f null -");

@@ -15,10 +15,10 @@ namespace PrideTia.ViewModel.ViewModels
         private StreamParserModel()
         {
             _supportedHosts = new ThreadSafeObservableCollection<IStreamingHostSearcher>();
-            // Listed before YouTubeSearcher so it gets the first chance to claim a direct link.
+            // Listed before AnySupportedUrlSearcher so it gets the first chance to claim a direct link.
             // StartSongSearch takes the first match and flags its items as playlist items.
             _supportedHosts.Add(new YouTubePlayListSearcher() {});
-            _supportedHosts.Add(new YouTubeSearcher() {});
+            _supportedHosts.Add(new AnySupportedUrlSearcher() {});
             _supportedHosts.Add(new VevoSearcher() {});
         }
 
