@@ -9,7 +9,6 @@ using PritaNix.View.TipScreen;
 using PritaNix.View.TrialScreen;
 using LordaNia;
 using LordaNia.Model;
-using CytaLin;
 using CytaLin.Enumerations;
 using CytaLin.Logging;
 using PrinoTia.Model.Api;

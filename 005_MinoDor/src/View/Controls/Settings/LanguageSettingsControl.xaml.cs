@@ -1,5 +1,3 @@
-using LordaNia;
-using CytaLin.Logging;
 using System.Windows.Controls;
 
 namespace MinoDor.View.Controls.Settings
