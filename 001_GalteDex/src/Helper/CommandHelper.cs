@@ -1,4 +1,4 @@
-using GalteDex.ViewModel.Commands;
+using GalteDex2.ViewModel.Commands;
 using MinoDor.ViewModel.Commands;
 
 namespace GalteDex.Helper

@@ -23,9 +23,9 @@ namespace GalteDex.Helper
                 {
                     if (!string.IsNullOrEmpty(s))
                     {
-                        // Args without '=' are taken as flags even while a quoted value is open,
-                        // so they are not added to it.
-                        if (!s.Contains("="))
+                        // Args without '=' are flags, unless a quoted value is open: then they are
+                        // added to it.
+                        if (!s.Contains("=") && string.IsNullOrEmpty(cliParameterValueIsSpanning))
                         {
                             if (commandLineArgsAsDictionary.ContainsKey(s))
                                 commandLineArgsAsDictionary.Remove(s);

@@ -1,5 +1,4 @@
-using AbCommons.Models;
-using Attributes = AbCommons.Attributes;
+using MinoDor.Model;
 
 namespace GalteDex.Model
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using AbLog.Interfaces;
+using CytaLin.Interfaces;
 
 namespace GalteDex2.AsyncWorker {
     public class CollectMediaItemsBackgroundworker {
@@ -12,13 +12,13 @@ namespace GalteDex2.AsyncWorker {
 
         public ScanFinishedEvent ScanFinished;
 
-        private readonly IAbLog log;
+        private readonly ICytaLin log;
         private readonly BackgroundWorker worker;
         private readonly MediaInfoProviderService infoProvider;
         private List<MediaItem> mediaItems;
         private readonly List<string> libraries;
 
-        public CollectMediaItemsBackgroundworker(List<string> libraries, IAbLog log) {
+        public CollectMediaItemsBackgroundworker(List<string> libraries, ICytaLin log) {
             this.log = log;
             this.libraries = libraries;
             infoProvider = new MediaInfoProviderService();

@@ -20,7 +20,7 @@ namespace GalteDex2.Helper {
             foreach (string arg in args) {
                 try {
                     if (!string.IsNullOrEmpty(arg)) {
-                        if (!arg.Contains("=")) {
+                        if (!arg.Contains("=") && string.IsNullOrEmpty(valueMultiWordValue)) {
                             if (argumentDictionary.ContainsKey(arg)) {
                                 argumentDictionary.Remove(arg);
                             }

@@ -41,13 +41,13 @@ namespace GalteDex2.Helper {
             }
 
             if (libraryDirectories == null || libraryDirectories.Length == 0) {
-                AbLog.Log.Instance.Error("Choose a valid library directory before loading songs.");
+                CytaLin.Logging.Log.Instance.Error("Choose a valid library directory before loading songs.");
                 return;
             }
 
             foreach (string libraryDirectory in libraryDirectories) {
                 string libPath = "";
-                AbLog.Log.Instance.Debug("Fetching songs async... Directory: " + libraryDirectory);
+                CytaLin.Logging.Log.Instance.Debug("Fetching songs async... Directory: " + libraryDirectory);
                 // A file path stands for the folder that contains it.
                 if (File.Exists(libraryDirectory)) {
                     libPath = Path.GetDirectoryName(libraryDirectory);
@@ -59,7 +59,7 @@ namespace GalteDex2.Helper {
                 // Missing folders are logged and skipped. If every folder is skipped, the scan
                 // still runs and reports an empty collection.
                 if (!Directory.Exists(libPath)) {
-                    AbLog.Log.Instance.Error(string.Format("The directory \"{0}\" doesn't exist.", libPath));
+                    CytaLin.Logging.Log.Instance.Error(string.Format("The directory \"{0}\" doesn't exist.", libPath));
                     continue;
                 }
                 _libraryDirectories.Add(libPath);
@@ -67,7 +67,7 @@ namespace GalteDex2.Helper {
 
             isSynching = true;
 
-            bgworker = new CollectMediaItemsBackgroundworker(_libraryDirectories, AbLog.Log.Instance) {
+            bgworker = new CollectMediaItemsBackgroundworker(_libraryDirectories, CytaLin.Logging.Log.Instance) {
                 ScanFinished = (new CollectMediaItemsBackgroundworker.ScanFinishedEvent(ItemsLoaded))
             };
             bgworker.Execute();

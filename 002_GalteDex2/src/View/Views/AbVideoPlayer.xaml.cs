@@ -1,9 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using Meta.Vlc.Interop.Media;
 
-using AbGui.Command;
 
 using GalteDex2.Model;
 using GalteDex2.ViewModel.ViewModels;

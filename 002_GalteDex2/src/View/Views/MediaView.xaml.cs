@@ -2,13 +2,11 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using AbGui.Command;
-using AbLanguage;
-using AbLog;
+using LordaNia;
+using CytaLin.Logging;
 using GalteDex2.Helper;
 using GalteDex2.Model;
 using GalteDex2.ViewModel.ViewModels;
-using Meta.Vlc.Wpf;
 
 namespace GalteDex2.View.Views
 {
