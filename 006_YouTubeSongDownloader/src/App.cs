@@ -1,10 +1,10 @@
-using AbApi.Helper;
-using AbApi.Interfaces;
-using AbCommons.Commands;
+using GarmeTo.Helper;
+using GarmeTo.Interfaces;
+using AlbeLix.Helper;
 using AbCommons.Helper;
-using AbCommons.Models;
-using MinoDor.Model.AbApi;
-using AbLog;
+using AlbeLix.Models;
+using MinoDor.Model.GarmeTo;
+using CytaLin.Logging;
 using PrideTia.Model;
 using KKCore;
 using KKCore.ViewModel;
@@ -45,9 +45,9 @@ namespace YouTubeSongDownloader
 
         #region KKCore.AbstractApplication
 
-        public override Dictionary<ApiEventHandler, IAbApiEventHandler> GetDefaultAbApiEventHandlers()
+        public override Dictionary<ApiEventHandler, IGarmeToEventHandler> GetDefaultAbApiEventHandlers()
         {
-            return new Dictionary<ApiEventHandler, IAbApiEventHandler>
+            return new Dictionary<ApiEventHandler, IGarmeToEventHandler>
             {
                 {ApiEventHandler.DownloadUpdate, new DefaultDownloadUpdateHandler()},
                 {ApiEventHandler.CustomDownloadUpdateManually, new CustomDownloadUpdateManuallyHandler()},
@@ -166,15 +166,6 @@ namespace YouTubeSongDownloader
                 WindowStartupLocation = WindowStartupLocation.CenterScreen,
                 DataContext = MainViewModel.Instance
             };
-        }
-
-        public static bool IsNewVersion(int firstVersion)
-        {
-            var year = 0;
-            // If Year does not parse, year stays 0 and the method returns false for any positive
-            // firstVersion; Year "7" with firstVersion 5 gives true.
-            int.TryParse(YouTubeSongDownloader.Properties.Settings.Default.Year, out year);
-            return (year >= firstVersion);
         }
 
         protected override AppInformation CreateAppInformation()

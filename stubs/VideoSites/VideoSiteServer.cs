@@ -1,6 +1,7 @@
 // Part of the video-site stand-in: serves the catalogue on 127.0.0.1 in the markup the searchers
 // parse, watch pages whose HTML5 sources the real youtube-dl reads, thumbnails made with ffmpeg,
-// the media files (with byte ranges) and Vevo's search as JSON.
+// the media files (with byte ranges), Vevo's search as JSON and, for the album service, the
+// playlists as releases with their tracks and covers.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -86,6 +87,12 @@ namespace VideoSites
                     Send(context, "image/jpeg", _thumbnails.GetOrAdd(segments[1], id => Thumbnail(_catalogue.Find(id))));
                 else if (segments.Length == 3 && segments[0] == "media" && _catalogue.Find(segments[1]) != null && int.TryParse(segments[2], out int index) && index < _catalogue.Find(segments[1]).Sources.Count)
                     SendFile(context, _catalogue.Find(segments[1]).Sources[index]);
+                else if (path == "/ws/2/release")
+                    Send(context, "application/json", Encoding.UTF8.GetBytes(ReleaseSearch(query["query"])));
+                else if (segments.Length == 4 && segments[2] == "release" && Release(segments[3]).Any())
+                    Send(context, "application/json", Encoding.UTF8.GetBytes(ReleaseTracks(segments[3])));
+                else if (segments.Length == 3 && segments[0] == "release" && Release(segments[1]).Any())
+                    Send(context, "image/jpeg", _thumbnails.GetOrAdd(Release(segments[1]).First().Id, id => Thumbnail(_catalogue.Find(id))));
                 else if (path == "/search")
                     Send(context, "application/json", Encoding.UTF8.GetBytes(VevoSearch(query["q"], int.TryParse(query["videosLimit"], out int limit) ? limit : 20)));
                 else
@@ -167,6 +174,39 @@ namespace VideoSites
                 ["thumbnailUrl"] = $"{BaseUrl}/vi/{entry.Id}/mqdefault.jpg"
             }));
             return new JObject { ["videos"] = videos }.ToString();
+        }
+
+        // The album service: each playlist is a release of the artist of its first video.
+        private List<CatalogueEntry> Release(string releaseId)
+        {
+            return _catalogue.Entries.Where(e => e.Playlist != null && Catalogue.PlaylistIdOf(e.Playlist) == releaseId).ToList();
+        }
+
+        private static JArray ArtistCredit(string artist) => new JArray(new JObject { ["name"] = artist });
+
+        private string ReleaseSearch(string text)
+        {
+            string[] words = (text ?? string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            var releases = _catalogue.Entries.Where(e => e.Playlist != null).GroupBy(e => e.Playlist)
+                .Where(release => words.All(word => (release.Key + " " + release.First().Artist).IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0))
+                .Select(release => new JObject
+                {
+                    ["id"] = Catalogue.PlaylistIdOf(release.Key),
+                    ["title"] = release.Key,
+                    ["artist-credit"] = ArtistCredit(release.First().Artist)
+                });
+            return new JObject { ["releases"] = new JArray(releases) }.ToString();
+        }
+
+        private string ReleaseTracks(string releaseId)
+        {
+            var tracks = Release(releaseId).Select(entry => new JObject
+            {
+                ["title"] = entry.Title,
+                ["length"] = (int)(entry.Duration * 1000),
+                ["artist-credit"] = ArtistCredit(entry.Artist)
+            });
+            return new JObject { ["media"] = new JArray(new JObject { ["tracks"] = new JArray(tracks) }) }.ToString();
         }
 
         /// <summary>The video's first frame, or a blank picture for sound only, made with ffmpeg.</summary>

@@ -1,6 +1,5 @@
-using AbApi.Model.DataTransferObjects.Responses;
 using AbApi.Model.Api;
-using AbCommons.Models;
+using AlbeLix.Models;
 using AbCommons.Helper;
 using System;
 using System.Collections.Generic;

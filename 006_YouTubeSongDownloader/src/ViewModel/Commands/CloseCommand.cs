@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Input;
-using AbCommons.CustomEventArgs;
 using AbCommons.Helper;
 using KKCore.Model;
 using static YouTubeSongDownloader.ViewModel.ViewModels.MainViewModel;

@@ -2,9 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Input;
-using AbCommons.CustomEventArgs;
-using AbCommons.Helper;
-using AbLanguage.Model;
+using AlbeLix.Helper;
 using KKCore;
 using YouTubeSongDownloader.ViewModel.ValueObjects;
 using static YouTubeSongDownloader.ViewModel.ViewModels.MainViewModel;
@@ -37,11 +35,11 @@ namespace YouTubeSongDownloader.ViewModel.Commands
             // Checked again because the file can disappear between CanExecute and Execute.
             if (File.Exists(ApplicationHelper.GetTranslatorPath()))
             {
-                if (!string.IsNullOrEmpty(AbLanguage.LanguageHelper.Instance.SelectedLanguage.FilePath))
+                if (!string.IsNullOrEmpty(LordaNia.LanguageHelper.Instance.SelectedLanguage.FilePath))
                 {
                     // The file path is quoted so spaces do not split it.
                     Process.Start(ApplicationHelper.GetTranslatorPath(),
-                        "\"" + AbLanguage.LanguageHelper.Instance.SelectedLanguage.FilePath + "\"");
+                        "\"" + LordaNia.LanguageHelper.Instance.SelectedLanguage.FilePath + "\"");
                 }
                 else
                 {

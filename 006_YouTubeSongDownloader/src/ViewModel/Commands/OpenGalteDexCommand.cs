@@ -2,7 +2,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows.Input;
 using AbCommons.Helper;
-using AbLanguage.Model;
 using KKCore;
 using YouTubeSongDownloader.ViewModel.ValueObjects;
 using static YouTubeSongDownloader.ViewModel.ViewModels.MainViewModel;
@@ -39,7 +38,7 @@ namespace YouTubeSongDownloader.ViewModel.Commands
             // folder.
             Process.Start(
                 Getpath(),
-                AbLanguage.LanguageHelper.Instance.SelectedLanguage.LanguageName + " \"" +
+                LordaNia.LanguageHelper.Instance.SelectedLanguage.LanguageName + " \"" +
                 Instance.Settings.MusicDownloadFolder + "\" " + "\"" +
                 Instance.Settings.VideoDownloadFolder + "\" ");
         }
@@ -62,7 +61,7 @@ namespace YouTubeSongDownloader.ViewModel.Commands
                 // The argument order is language, item files, then the two folders.
                 Process.Start(
                     Getpath(),
-                    AbLanguage.LanguageHelper.Instance.SelectedLanguage.LanguageName + additionalFiles +
+                    LordaNia.LanguageHelper.Instance.SelectedLanguage.LanguageName + additionalFiles +
                     " \"" + Instance.Settings.MusicDownloadFolder + "\" " + "\"" +
                     Instance.Settings.VideoDownloadFolder + "\"");
             }
@@ -91,7 +90,7 @@ namespace YouTubeSongDownloader.ViewModel.Commands
                     "\\Obrotia\\" + AbstractApplication.Information.AppName + "\\Program\\" + filePath;
             }
 
-            AbLog.Log.Info(filePath);
+            CytaLin.Logging.Log.Info(filePath);
             return filePath;
         }
 

@@ -1,11 +1,8 @@
 using System;
 using System.Windows.Input;
 using AbCommons.Helper;
-using PrideTia.Controller.StreamParser;
-using PrideTia.Model.DataTransferObjects;
-using PrideTia.Model.EventApi;
 using KKCore.ViewModel.Commands;
-using YouTubeSongDownloader.Model.StateMaschiene;
+using static YouTubeSongDownloader.Model.StateMaschiene;
 using YouTubeSongDownloader.ViewModel.ValueObjects;
 using YouTubeSongDownloader.ViewModel.ViewModels;
 using static YouTubeSongDownloader.ViewModel.ViewModels.MainViewModel;

@@ -1,7 +1,5 @@
 using System.Windows.Input;
 using AbCommons.Helper;
-using KKCore.ViewModel.ValueObjects.Hierachie;
-using KKCore.ViewModel.ValueObjects.Hierachie.ValueObjects;
 using YouTubeSongDownloader.ViewModel.ValueObjects;
 using YouTubeSongDownloader.ViewModel.ViewModels;
 using static YouTubeSongDownloader.ViewModel.ValueObjects.PostProcessValueObject;

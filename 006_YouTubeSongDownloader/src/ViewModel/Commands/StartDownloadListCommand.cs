@@ -1,6 +1,5 @@
 using System.Windows.Input;
 using AbCommons.Helper;
-using KKCore.ViewModel.ValueObjects.Hierachie;
 using YouTubeSongDownloader.ViewModel.ValueObjects;
 using YouTubeSongDownloader.ViewModel.ViewModels;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using AbCommons.Helper;
-using AbDownloader.Core;
 using YouTubeSongDownloader.ViewModel.ValueObjects;
 using static YouTubeSongDownloader.ViewModel.ViewModels.MainViewModel;
 

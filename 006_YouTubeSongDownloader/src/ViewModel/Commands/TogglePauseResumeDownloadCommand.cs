@@ -1,14 +1,9 @@
 using System;
 using System.Windows.Input;
 using AbCommons.Helper;
-using KKCore.ViewModel.Commands;
-using KKCore.ViewModel.ValueObjects.Hierachie;
-using KKCore.ViewModel.ValueObjects.Hierachie.ValueObjects;
-using YouTubeSongDownloader.Model.StateMaschiene;
 using YouTubeSongDownloader.ViewModel.ValueObjects;
 using YouTubeSongDownloader.ViewModel.ViewModels;
 using static YouTubeSongDownloader.ViewModel.ViewModels.MainViewModel;
-using JsonException = PrideTia.Exceptions.JsonException;
 using AbDownloader.Core;
 
 namespace YouTubeSongDownloader.ViewModel.Commands

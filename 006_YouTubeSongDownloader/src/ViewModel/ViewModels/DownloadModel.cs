@@ -15,12 +15,11 @@ using AbDownloader.Core;
 using AbDownloader.Data;
 using AbDownloader.ProtocolHandler;
 using AbFileSystem.Util;
-using AbLog;
+using CytaLin.Logging;
 using AbNormalize;
 using AbNormalize.ViewModel.Vo;
 using PrideTia.Model;
 using PrideTia.Model.DataTransferObjects;
-using KKCore;
 using KKCore.Model.Api;
 using YouTubeSongDownloader.Model;
 using YouTubeSongDownloader.Model.Ffmpeg;
@@ -47,14 +46,14 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
     private ObservableCollection<SongValueObject> _downloadList;
 
     // ReSharper disable once InconsistentNaming
-    private static string _storagePath => ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(AbstractApplication.Information), Settings);
+    private static string _storagePath => ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(MainViewModel.Instance.AppInformation), Settings);
     /// <summary>
     /// Cache folders live under the application's storage path; DownloadCacheFolder receives all
     /// raw downloads and FFmpeg outputs before they are copied out.
     /// </summary>
-    internal static string DownloadCacheFolder => ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(AbstractApplication.Information), DownloadCacheFolderName);
-    internal static string ThumbnailPath => ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(AbstractApplication.Information), ThumbnailFolder);
-    private static string DownloadListPath => ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(AbstractApplication.Information), DownloadState);
+    internal static string DownloadCacheFolder => ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(MainViewModel.Instance.AppInformation), DownloadCacheFolderName);
+    internal static string ThumbnailPath => ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(MainViewModel.Instance.AppInformation), ThumbnailFolder);
+    private static string DownloadListPath => ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(MainViewModel.Instance.AppInformation), DownloadState);
     
     public DownloadModel()
     {
@@ -766,6 +765,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
       {
         ZlpIOHelper.CreateDirectory(ThumbnailPath);
       }
+      FetchDownloadModel();
       FetchDownloadManager();
       return true;
     }
@@ -804,7 +804,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
     
     private void FetchDownloadManager()
     {
-      if (App.IsNewVersion(2018))
+      if (MainViewModel.IsNewVersion(2018))
       {
         HttpHandlerSettings.Instance.MaxErrors = 10;
       }
@@ -894,8 +894,27 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
 
     public bool StoreModel()
     {
+      StoreDownloadModel();
       StoreDownloadManager();
       return true;
+    }
+
+    /// <summary>
+    /// Writes the download list that FetchDownloadModel reads back; a failure is logged.
+    /// </summary>
+    private void StoreDownloadModel()
+    {
+      try
+      {
+        using (StreamWriter writer = new StreamWriter(_storagePath, false))
+        {
+          new XmlSerializer(Downloads.GetType()).Serialize(writer, Downloads);
+        }
+      }
+      catch (Exception e)
+      {
+        Log.Error("Could not store the download list.", e);
+      }
     }
 
     /// <summary>
@@ -943,7 +962,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
       WebClient webClient = new WebClient();
       string localUrl = thumbnail.Id.ToString() + thumbnail.OriginUrl.Substring(thumbnail.OriginUrl.LastIndexOf('.'));
       Uri uri1 = new Uri(thumbnail.OriginUrl);
-      string localUri = ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(AbstractApplication.Information), ThumbnailFolder, localUrl);
+      string localUri = ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(MainViewModel.Instance.AppInformation), ThumbnailFolder, localUrl);
       BitmapImage bitmapImage;
       try
       {

@@ -1,14 +1,4 @@
-using AbCommons.Helper;
-using AbCommons.ViewModels;
-using AbMusic;
-using AbMusic.Model;
-using AbRegistration.Model;
-using PrideTia.Extractors.Model.ValueObjects;
-using PrideTia.Model.ValueObjects;
 using PrideTia.ViewModel.ViewModels;
-using AbVideoPlayer.ViewModels;
-using KKCore.InformationDialog.ViewModel.ViewModels;
-using KKCore.Model;
 using KKCore.Model.Api;
 using YouTubeSongDownloader.Model;
 using KKCore.ViewModel;
@@ -17,17 +7,6 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Windows.Controls;
-using AbCommons.Commands;
-using AbCommons.Helper.AppMeasure.Helper;
-using AbCommons.Helper.AppMeasure.Model.Enums;
-using AbCommons.Helper.View;
-using AbGui;
-using AbMusic.Network;
-using AbMusic.ViewModel.ViewModels;
-using PrideTia.Extractors.Helper;
-using Newtonsoft.Json.Linq;
-using ImageInformation = KKCore.InformationDialog.Model.ValueObjects.ImageInformation;
-using AbDownloader;
 
 namespace YouTubeSongDownloader.ViewModel.ViewModels
 {
@@ -69,6 +48,15 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
             SongSearchModels.CollectionChanged += SongSearchModelsOnCollectionChanged;
         }
 
+        public static bool IsNewVersion(int firstVersion)
+        {
+            var year = 0;
+            // If Year does not parse, year stays 0 and the method returns false for any positive
+            // firstVersion; Year "7" with firstVersion 5 gives true.
+            int.TryParse(YouTubeSongDownloader.Properties.Settings.Default.Year, out year);
+            return (year >= firstVersion);
+        }
+
         public void Initialise()
         {
             // Passed by ref so the fetch can replace the default Settings object with the stored
@@ -77,7 +65,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
             XmlModelStorer.FetchModel(ref _settings, AppInformation);
             // Stored settings may lack a language; a default keeps later Settings.Language reads
             // from getting null.
-            Settings.Language = Settings.Language ?? new AbLanguage.ViewModels.LanguageViewModel();
+            Settings.Language = Settings.Language ?? new LordaNia.ViewModels.LanguageViewModel();
             DownloadModel.FetchModel();
             ApiModel.FetchModel();
         }

@@ -1,6 +1,7 @@
 // Stand-in for AlbeLix.Helper.ApplicationHelper (the maker's library, not available): where an
 // application keeps its files, and the single-instance check.
 using System;
+using System.Configuration;
 using System.IO;
 using System.Threading;
 using System.Windows.Input;
@@ -16,6 +17,35 @@ namespace AlbeLix.Helper
         public static string GetApplicationDataPath(AppInformation appInformation)
         {
             return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), appInformation.AppName);
+        }
+
+        /// <summary>The application information from the application's settings of the same names.</summary>
+        public static AppInformation CreateAppInformation(SettingsPropertyCollection properties)
+        {
+            Func<string, string> value = name => properties[name]?.DefaultValue as string;
+            bool debugMode;
+            bool.TryParse(value("DebugMode"), out debugMode);
+            return new AppInformation
+            {
+                AppName = value("AppName"),
+                AppId = value("AppId"),
+                Version = value("Version"),
+                Year = value("Year"),
+                BuildNumber = value("BuildNumber"),
+                Affiliate = value("Affiliate"),
+                DebugMode = debugMode
+            };
+        }
+
+        /// <summary>The translator program, beside the application.</summary>
+        public static string GetTranslatorPath()
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AbTranslator.exe");
+        }
+
+        public static string GetLanguageFolderPath(AppInformation appInformation)
+        {
+            return LordaNia.LanguageHelper.LanguageFolder;
         }
 
         public static string GetApplicationJsonSettingsPath(AppInformation appInformation)

@@ -1,5 +1,5 @@
 // Stand-in for GarmeTo.Helper.ApiEventHandler (the vendor API client, the maker's library, not
-// available): the events the product-info service answers with.
+// available; AbApi is the same library): the events the product-info service answers with.
 namespace GarmeTo.Helper
 {
     public enum ApiEventHandler
@@ -14,6 +14,8 @@ namespace GarmeTo.Helper
         MaintenanceMode,
         Promotions,
         TextMessage,
-        SkippedUpdateDetected
+        SkippedUpdateDetected,
+        DownloadUpdate,
+        CustomDownloadUpdateManually
     }
 }

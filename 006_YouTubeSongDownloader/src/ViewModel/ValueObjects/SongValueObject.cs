@@ -1,0 +1,31 @@
+using System.ComponentModel;
+using PrideTia.Model.DataTransferObjects;
+
+namespace YouTubeSongDownloader.ViewModel.ValueObjects
+{
+    /// <summary>A song the user may download: a result with its title, length and thumbnail.</summary>
+    public class SongValueObject : INotifyPropertyChanged
+    {
+        private bool _downloadTriggert;
+
+        public string Title { get; set; }
+
+        public string Duration { get; set; }
+
+        public ThumbnailValueObject Thumbnail { get; set; }
+
+        public Result Result { get; set; }
+
+        public bool DownloadTriggert
+        {
+            get { return _downloadTriggert; }
+            set
+            {
+                _downloadTriggert = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(DownloadTriggert)));
+            }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+    }
+}

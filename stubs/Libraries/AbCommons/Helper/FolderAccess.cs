@@ -1,0 +1,54 @@
+// Stand-in for AbCommons.Helper.FolderAccess (the maker's library, not available): Windows
+// Defender's controlled folder access, read and changed through PowerShell. Where there is no
+// PowerShell, there are no controlled folders, so every program is allowed.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Linq;
+
+namespace AbCommons.Helper
+{
+    public static class FolderAccess
+    {
+        public static bool IsAllowedToAccessControlledFolder(List<string> programs)
+        {
+            string allowed = PowerShell("(Get-MpPreference).ControlledFolderAccessAllowedApplications");
+            return allowed == null || programs.All(program => allowed.IndexOf(program, StringComparison.OrdinalIgnoreCase) >= 0);
+        }
+
+        /// <summary>Adds the programs to the allowed ones when askUser agrees; true when they were added.</summary>
+        public static bool AllowToAccessControlledFolder(List<string> programs, Func<bool> askUser)
+        {
+            if (!askUser())
+                return false;
+            foreach (string program in programs)
+            {
+                PowerShell($"Add-MpPreference -ControlledFolderAccessAllowedApplications '{program.Replace("'", "''")}'");
+            }
+            return IsAllowedToAccessControlledFolder(programs);
+        }
+
+        private static string PowerShell(string command)
+        {
+            try
+            {
+                using (var process = Process.Start(new ProcessStartInfo("powershell", $"-NoProfile -NonInteractive -Command \"{command}\"")
+                {
+                    UseShellExecute = false,
+                    CreateNoWindow = true,
+                    RedirectStandardOutput = true
+                }))
+                {
+                    string output = process.StandardOutput.ReadToEnd();
+                    process.WaitForExit();
+                    return output;
+                }
+            }
+            catch (Win32Exception)
+            {
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,75 @@
+// Stand-in for the Artefact.Animation package (not served here): a timer that calls back once, and
+// eases that set their end value after their time and then report completion. Nothing is drawn in
+// between.
+using System;
+using System.Threading.Tasks;
+using System.Windows;
+using AbCommons.Helper;
+
+namespace Artefact.Animation
+{
+    public class Timeout
+    {
+        private readonly int _milliseconds;
+        private Action _onComplete;
+
+        public Timeout(int milliseconds, bool runOnGuiThread)
+        {
+            _milliseconds = milliseconds;
+            RunOnGuiThread = runOnGuiThread;
+        }
+
+        public bool RunOnGuiThread { get; }
+
+        public Timeout OnComplete(Action onComplete)
+        {
+            _onComplete = onComplete;
+            return this;
+        }
+
+        public void Start()
+        {
+            Task.Delay(_milliseconds).ContinueWith(_ =>
+            {
+                if (RunOnGuiThread)
+                    ViewHelper.ExecuteOnGuiThread(() => _onComplete?.Invoke());
+                else
+                    _onComplete?.Invoke();
+            });
+        }
+    }
+
+    public delegate double EaseFunction(double progress);
+
+    public static class AnimationTransitions
+    {
+        public static readonly EaseFunction QuadEaseOut = progress => -progress * (progress - 2);
+        public static readonly EaseFunction QuadEaseIn = progress => progress * progress;
+    }
+
+    public delegate void EaseCompleteHandler(EaseObject easeObject, double percent);
+
+    public class EaseObject
+    {
+        public event EaseCompleteHandler Complete;
+
+        internal void OnComplete()
+        {
+            Complete?.Invoke(this, 1);
+        }
+    }
+
+    public static class ArtefactAnimator
+    {
+        public static EaseObject AddEase(DependencyObject target, DependencyProperty property, double to, double seconds, EaseFunction ease)
+        {
+            var easeObject = new EaseObject();
+            Task.Delay(TimeSpan.FromSeconds(seconds)).ContinueWith(_ => ViewHelper.ExecuteOnGuiThread(() =>
+            {
+                target.SetValue(property, to);
+                easeObject.OnComplete();
+            }));
+            return easeObject;
+        }
+    }
+}
