@@ -44,6 +44,9 @@ namespace VideoSites
 
         public string BaseUrl { get; }
 
+        /// <summary>Media are sent at this many bytes a second; 0 sends them at once.</summary>
+        public int BytesPerSecond { get; set; }
+
         public Catalogue Catalogue => _catalogue;
 
         public void Dispose()
@@ -239,7 +242,7 @@ namespace VideoSites
         }
 
         /// <summary>The media file, or the byte range asked for ("bytes=a-" or "bytes=a-b").</summary>
-        private static void SendFile(HttpListenerContext context, Source source)
+        private void SendFile(HttpListenerContext context, Source source)
         {
             using (var file = File.OpenRead(source.File))
             {
@@ -258,13 +261,16 @@ namespace VideoSites
                 context.Response.Headers["Accept-Ranges"] = "bytes";
                 context.Response.ContentLength64 = end - start + 1;
                 file.Position = start;
-                var buffer = new byte[64 * 1024];
+                int rate = BytesPerSecond;
+                var buffer = new byte[rate > 0 ? Math.Max(1, rate / 10) : 64 * 1024];
                 long left = end - start + 1;
                 int read;
                 while (left > 0 && (read = file.Read(buffer, 0, (int)Math.Min(buffer.Length, left))) > 0)
                 {
                     context.Response.OutputStream.Write(buffer, 0, read);
                     left -= read;
+                    if (rate > 0)
+                        System.Threading.Thread.Sleep(read * 1000 / rate);
                 }
                 context.Response.Close();
             }

@@ -164,7 +164,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
           {
             if (MainViewModel.Instance.Settings.NormalizeMp3)
             {
-              await Api.NormalizeFile(new StatusVo(), file);
+              await Api.NormalizeFile(new StatusVo(), item.FinalFiles.Last());
             }
           }
         }

@@ -19,7 +19,7 @@ namespace AbCommons.Helper
             if (dispatcher == null || dispatcher.CheckAccess())
                 action();
             else
-                dispatcher.Invoke(action);
+                dispatcher.Invoke(DispatcherPriority.Normal, action);
         }
 
         public static Task AwaitExecuteOnGuiThread(Action action)

@@ -11,8 +11,6 @@ namespace AbDownloader.Core
 {
     public class DownloadItem : DownloadItemBase
     {
-        private bool _started;
-
         public DownloadItem(DownloadItemData data)
         {
             DownloadData = data;
@@ -22,12 +20,6 @@ namespace AbDownloader.Core
         {
             string destination = DownloadData.FileDestination;
             Directory.CreateDirectory(Path.GetDirectoryName(destination));
-            if (!_started && DownloadData.OverwriteExisting && File.Exists(destination))
-            {
-                File.Delete(destination);
-            }
-            _started = true;
-
             for (int errors = 0; ; errors++)
             {
                 long existing = File.Exists(destination) ? new FileInfo(destination).Length : 0;
