@@ -19,7 +19,13 @@ namespace Tests.Support
         /// <summary>Runs ffmpeg and returns what it wrote to stderr; throws on a non-zero exit.</summary>
         public static string Ffmpeg(string arguments)
         {
-            using (var process = Process.Start(new ProcessStartInfo("ffmpeg", "-hide_banner -y " + arguments)
+            return Run("ffmpeg", "-hide_banner -y " + arguments);
+        }
+
+        /// <summary>Runs a program and returns what it wrote to stderr; throws on a non-zero exit.</summary>
+        public static string Run(string program, string arguments)
+        {
+            using (var process = Process.Start(new ProcessStartInfo(program, arguments)
             {
                 UseShellExecute = false,
                 RedirectStandardError = true,
@@ -31,7 +37,7 @@ namespace Tests.Support
                 process.WaitForExit();
                 if (process.ExitCode != 0)
                 {
-                    throw new InvalidOperationException("ffmpeg " + arguments + " failed: " + errors);
+                    throw new InvalidOperationException(program + " " + arguments + " failed: " + errors);
                 }
                 return errors;
             }

@@ -68,8 +68,16 @@ namespace LordaNia
             return _strings.TryGetValue(section, out entries) && entries.TryGetValue(key, out text) ? text : key;
         }
 
-        // Views look the same keys up as resources.
+        // Views look the same keys up as resources, where there are views: WPF is loaded.
         private void PublishToApplicationResources()
+        {
+            if (AppDomain.CurrentDomain.GetAssemblies().Any(assembly => assembly.GetName().Name == "PresentationFramework"))
+            {
+                PublishToWpfResources();
+            }
+        }
+
+        private void PublishToWpfResources()
         {
             var application = System.Windows.Application.Current;
             if (application == null)

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows.Input;
 using AlbeLix.Helper;
-using KKCore;
 using YouTubeSongDownloader.ViewModel.ValueObjects;
 using static YouTubeSongDownloader.ViewModel.ViewModels.MainViewModel;
 
@@ -43,7 +42,7 @@ namespace YouTubeSongDownloader.ViewModel.Commands
                 }
                 else
                 {
-                    var folder = ApplicationHelper.GetLanguageFolderPath(AbstractApplication.Information);
+                    var folder = ApplicationHelper.GetLanguageFolderPath(Instance.AppInformation);
                     // The folder is passed unquoted, so a path with spaces reaches the translator
                     // as several arguments.
                     Process.Start(ApplicationHelper.GetTranslatorPath(), folder);

@@ -2,7 +2,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows.Input;
 using AbCommons.Helper;
-using KKCore;
 using YouTubeSongDownloader.ViewModel.ValueObjects;
 using static YouTubeSongDownloader.ViewModel.ViewModels.MainViewModel;
 
@@ -83,11 +82,11 @@ namespace YouTubeSongDownloader.ViewModel.Commands
         {
             var filePath = "GalteDex2.exe";
 
-            if (!AbstractApplication.Information.DebugMode)
+            if (!Instance.AppInformation.DebugMode)
             {
                 filePath =
                     System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) +
-                    "\\Obrotia\\" + AbstractApplication.Information.AppName + "\\Program\\" + filePath;
+                    "\\Obrotia\\" + Instance.AppInformation.AppName + "\\Program\\" + filePath;
             }
 
             CytaLin.Logging.Log.Info(filePath);

@@ -30,7 +30,8 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
 
         public RelayCommand StartSearchCommand { get; }
 
-        public ObservableCollection<AlbumSearchReleaseViewModel> Releases { get; } = new ObservableCollection<AlbumSearchReleaseViewModel>();
+        /// <summary>Made when the first releases are found.</summary>
+        public ObservableCollection<AlbumSearchReleaseViewModel> Releases { get; private set; }
 
         public bool IsSearching
         {
@@ -63,23 +64,35 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
                 releases = new List<Release>();
                 MainViewModel.Instance.ErrorModel.AddError(new ErrorValueObject(ErrorValuePriority.Medium, ErrorValueReason.InernetConnectionIssue));
             }
-            ViewHelper.ExecuteOnGuiThread(() =>
+            if (releases.Count > 0 && !_disposed)
             {
-                foreach (Release release in _disposed ? new List<Release>() : releases)
-                {
-                    Releases.Add(new AlbumSearchReleaseViewModel(release, _service));
-                }
-                if (Releases.Count > 0)
-                {
-                    SelectedRelease = Releases[0];
-                }
-            });
+                ViewHelper.ExecuteOnGuiThread(() => ShowReleases(releases));
+            }
             IsSearching = false;
+        }
+
+        private void ShowReleases(List<Release> releases)
+        {
+            Releases = new ObservableCollection<AlbumSearchReleaseViewModel>();
+            foreach (Release release in releases)
+            {
+                Releases.Add(new AlbumSearchReleaseViewModel(release, _service));
+            }
+            InvokePropertyChanged(nameof(Releases));
+            SelectedRelease = Releases[0];
         }
 
         public void Dispose()
         {
             _disposed = true;
+            if (Releases != null)
+            {
+                DisposeReleases();
+            }
+        }
+
+        private void DisposeReleases()
+        {
             foreach (AlbumSearchReleaseViewModel release in Releases)
             {
                 release.Dispose();
