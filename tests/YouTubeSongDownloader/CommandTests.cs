@@ -88,9 +88,9 @@ namespace Tests.YouTubeSongDownloader
         }
 
         [Fact]
-        public void PlayingAVideoOpensThePlayerWithItsFullResult()
+        public async System.Threading.Tasks.Task PlayingAVideoOpensThePlayerWithItsFullResult()
         {
-            var song = Downloads.Song("Alpha Band - Sunny Video").Result;
+            var song = await Downloads.Song("Alpha Band - Sunny Video");
 
             new PlayVideoCommand().Execute(song);
 
@@ -163,14 +163,14 @@ namespace Tests.YouTubeSongDownloader
         }
 
         [Fact]
-        public void TheTranslatorOpensTheSelectedLanguageFileElseTheFolder()
+        public async System.Threading.Tasks.Task TheTranslatorOpensTheSelectedLanguageFileElseTheFolder()
         {
             var command = new OpenAbTranslatorCommand();
             string translator = ApplicationHelper.GetTranslatorPath();
             Remove(translator);
             Assert.False(command.CanExecute(null));
             FakeProgram(translator);
-            LanguageHelper.Instance.Init("English").Wait();
+            await LanguageHelper.Instance.Init("English");
             string file = LanguageHelper.Instance.SelectedLanguage.FilePath;
             try
             {
@@ -191,9 +191,9 @@ namespace Tests.YouTubeSongDownloader
         }
 
         [Fact]
-        public void ThePlayerGetsTheLanguageTheItemsFilesAndBothFolders()
+        public async System.Threading.Tasks.Task ThePlayerGetsTheLanguageTheItemsFilesAndBothFolders()
         {
-            LanguageHelper.Instance.Init("English").Wait();
+            await LanguageHelper.Instance.Init("English");
             _main.AppInformation.DebugMode = true;
             string player = FakeProgram(Path.Combine(Environment.CurrentDirectory, "GalteDex2.exe"));
             string song = Media.Clip(Path.Combine(Media.NewTempFolder(), "a song.m4a"), video: false);
