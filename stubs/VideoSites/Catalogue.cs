@@ -66,8 +66,13 @@ namespace VideoSites
         /// <summary>Entries whose name holds every word of the query, ignoring case.</summary>
         public List<CatalogueEntry> Search(string query)
         {
+            return Entries.Where(entry => Matches(entry.Name, query)).ToList();
+        }
+
+        public static bool Matches(string text, string query)
+        {
             string[] words = (query ?? string.Empty).Split(new[] { ' ', '+' }, StringSplitOptions.RemoveEmptyEntries);
-            return Entries.Where(entry => words.All(word => entry.Name.IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0)).ToList();
+            return words.All(word => text.IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0);
         }
 
         private void Read(string folder, string playlist)

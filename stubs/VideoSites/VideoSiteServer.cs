@@ -189,9 +189,8 @@ namespace VideoSites
 
         private string ReleaseSearch(string text)
         {
-            string[] words = (text ?? string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             var releases = _catalogue.Entries.Where(e => e.Playlist != null).GroupBy(e => e.Playlist)
-                .Where(release => words.All(word => (release.Key + " " + release.First().Artist).IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0))
+                .Where(release => Catalogue.Matches(release.Key + " " + release.First().Artist, text))
                 .Select(release => new JObject
                 {
                     ["id"] = Catalogue.PlaylistIdOf(release.Key),

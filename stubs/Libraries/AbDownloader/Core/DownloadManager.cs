@@ -116,13 +116,7 @@ namespace AbDownloader.Core
 
         private void Report(DownloadState state, Exception error)
         {
-            State.State = state;
-            State.LastError = error;
-            Stopped?.Invoke(this, EventArgs.Empty);
-            if (state == DownloadState.Finished)
-            {
-                State.State = DownloadState.Completed;
-            }
+            State.Report(this, Stopped, state, error);
         }
     }
 }

@@ -19,6 +19,18 @@ namespace AbDownloader.Core
     {
         public DownloadState State { get; set; }
         public Exception LastError { get; set; }
+
+        /// <summary>Sets the outcome and tells the listeners; a finished download then rests as Completed.</summary>
+        internal void Report(IDownloadItem sender, DownloadStoppedEventHandler stopped, DownloadState state, Exception error)
+        {
+            State = state;
+            LastError = error;
+            stopped?.Invoke(sender, EventArgs.Empty);
+            if (state == DownloadState.Finished)
+            {
+                State = DownloadState.Completed;
+            }
+        }
     }
 
     public delegate void DownloadStoppedEventHandler(IDownloadItem sender, EventArgs e);
