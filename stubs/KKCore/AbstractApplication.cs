@@ -86,6 +86,19 @@ namespace KKCore
             OnInitialising()?.Wait();
             _initialised = true;
             FiniteStateMaschiene?.FireEvent(BaseEvent.ExecuteApplication, null);
+            if (FiniteStateMaschiene != null)
+            {
+                FiniteStateMaschiene.StateChanged += OnStateChanged;
+            }
+        }
+
+        /// <summary>The Closed state ends the application the way closing its main window does.</summary>
+        private void OnStateChanged(object sender, EventArgs e)
+        {
+            if (FiniteStateMaschiene.IsInState(BaseState.Closed))
+            {
+                MainWindow?.Close();
+            }
         }
 
         protected override void MainWindow_Rendered(object sender, EventArgs e)

@@ -44,14 +44,7 @@ namespace Tests.Support
         {
             var search = new SearchModel { SearchString = title };
             await search.StartSongSearch();
-            var result = search.Results[0].Results.First(r => r.Title == title);
-            return new SongValueObject
-            {
-                Title = result.Title,
-                Duration = result.Duration,
-                Thumbnail = new ThumbnailValueObject { OriginUrl = result.Thumbnails[0] },
-                Result = result
-            };
+            return SongValueObject.FromResult(search.Results[0].Results.First(r => r.Title == title));
         }
 
         public static DownloadItemValueObject Finished(DownloadItemValueObject item)

@@ -75,9 +75,13 @@ namespace Tests.YouTubeSongDownloader
             var search = new SearchCommand();
             Fire(StateMaschiene.Event.SearchUrl);
             int links = _main.UrlSearchModels.Count;
-            search.Execute("https://www.youtube.com/watch?v=abc");
+            string link = VideoSiteFixture.WatchUrl("Beta Crew - Video Day");
+            search.Execute(link);
             Assert.Equal(links + 1, _main.UrlSearchModels.Count);
-            Assert.Equal("https://www.youtube.com/watch?v=abc", _main.UrlSearchModels.Last().SearchString);
+            var linkSearch = _main.UrlSearchModels.Last();
+            Assert.Equal(link, linkSearch.SearchString);
+            WaitUntil(() => linkSearch.Results != null);
+            Assert.StartsWith("Beta Crew - Video Day", linkSearch.Results.Single().Results.Single().Title);
 
             Fire(StateMaschiene.Event.SearchAlbum);
             search.Execute("first nothing");
@@ -126,7 +130,21 @@ namespace Tests.YouTubeSongDownloader
 
             _main.FiniteStateMaschiene = machine;
             new CloseCommand().Execute(null);
-            Assert.True(machine.IsInState(StateMaschiene.State.Overview));
+            Assert.True(machine.IsInState(BaseState.Closed));
+            Assert.False(machine.IsInState(BaseState.Search));
+        }
+
+        [Fact]
+        public void FromTheDownloadsAndThePlayerTheNavigationAndATypedSearchOpenTheSongs()
+        {
+            Fire(StateMaschiene.Event.OpenDownloads);
+            new SearchCommand().Execute(VideoSiteFixture.Query);
+            Assert.True(_main.FiniteStateMaschiene.IsInState(StateMaschiene.State.Song));
+            Assert.Equal(VideoSiteFixture.Query, _main.LastSongSearch.SearchString);
+
+            Fire(StateMaschiene.Event.OpenVideoPlayer);
+            Fire(StateMaschiene.Event.SearchSong);
+            Assert.True(_main.FiniteStateMaschiene.IsInState(StateMaschiene.State.Song));
         }
 
         [Fact]

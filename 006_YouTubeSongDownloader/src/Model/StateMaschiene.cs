@@ -5,7 +5,7 @@ namespace YouTubeSongDownloader.Model
     /// <summary>
     /// The downloader's state machine. It starts in Registration; a successful registration opens
     /// the Overview. All views lie within the framework's Search state, each can be reached from
-    /// every other, and Close goes back to the Overview.
+    /// every other, and Close ends the application (the Closed state).
     /// </summary>
     public class StateMaschiene : FiniteStateMaschiene
     {
@@ -40,7 +40,7 @@ namespace YouTubeSongDownloader.Model
             AddTransition(BaseState.Search, Event.SearchUrl, State.Url);
             AddTransition(BaseState.Search, Event.OpenVideoPlayer, State.VideoPlayer);
             AddTransition(BaseState.Search, Event.OpenDownloads, State.Downloads);
-            AddTransition(BaseState.Search, BaseEvent.Close, State.Overview);
+            AddTransition(BaseState.Search, BaseEvent.Close, BaseState.Closed);
         }
     }
 }

@@ -9,7 +9,8 @@ namespace KKCore.Model
     public enum BaseState
     {
         Registration,
-        Search
+        Search,
+        Closed
     }
 
     public enum BaseEvent

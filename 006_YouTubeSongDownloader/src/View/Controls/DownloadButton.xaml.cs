@@ -146,6 +146,12 @@ namespace YouTubeSongDownloader.View.Controls
             IsOpen = false;
         }
 
+        /// <summary>Puts the song on the download list, which is downloaded as a whole.</summary>
+        private void AddToDownloadList(object sender, RoutedEventArgs e)
+        {
+            MainViewModel.Instance.DownloadModel.DownloadList.Add(Song);
+        }
+
         private void OnMouseLeave(object sender, MouseEventArgs e)
         {
         }

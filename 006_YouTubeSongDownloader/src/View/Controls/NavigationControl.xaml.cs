@@ -3,6 +3,7 @@ namespace YouTubeSongDownloader.View.Controls {
     using System.ComponentModel;
     using System.Windows;
     using System.Windows.Controls;
+    using KKCore.ViewModel.Commands;
     using YouTubeSongDownloader.Model;
     using YouTubeSongDownloader.ViewModel.ValueObjects;
     using YouTubeSongDownloader.ViewModel.ViewModels;
@@ -52,6 +53,22 @@ namespace YouTubeSongDownloader.View.Controls {
             if (notifyCollectionChangedEventArgs.NewItems?.Count > 0) {
                 this.Flash(StateMaschiene.Event.OpenDownloads);
             }
+        }
+
+        /// <summary>
+        /// Choosing an entry fires its event where the state machine allows it; the choice is then
+        /// cleared, so the same entry can be chosen again after the state has moved on.
+        /// </summary>
+        private void ListBoxOnSelectionChanged(object sender, SelectionChangedEventArgs e) {
+            var navigationValueObject = this.ListBox.SelectedItem as NavigationValueObject;
+            if (navigationValueObject == null) {
+                return;
+            }
+            var fireEvent = new FsmFireEventCommand { Fsm = MainViewModel.Instance.FiniteStateMaschiene };
+            if (fireEvent.CanExecute(navigationValueObject.Type)) {
+                fireEvent.Execute(navigationValueObject.Type);
+            }
+            this.ListBox.SelectedItem = null;
         }
 
         private void Flash(System.IComparable type) {

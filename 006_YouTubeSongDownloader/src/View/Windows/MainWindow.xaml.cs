@@ -1,4 +1,6 @@
 using System.Windows;
+using YouTubeSongDownloader.ViewModel.ValueObjects;
+using YouTubeSongDownloader.ViewModel.ViewModels;
 
 namespace YouTubeSongDownloader.View.Windows
 {
@@ -7,6 +9,12 @@ namespace YouTubeSongDownloader.View.Windows
         public MainWindow()
         {
             InitializeComponent();
+        }
+
+        /// <summary>A song's thumbnail is fetched once its row shows.</summary>
+        private void LoadThumbnail(object sender, RoutedEventArgs e)
+        {
+            DownloadModel.LoadImage(((SongValueObject)((FrameworkElement)sender).DataContext).Thumbnail);
         }
     }
 }

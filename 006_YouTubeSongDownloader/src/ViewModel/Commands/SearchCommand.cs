@@ -36,7 +36,10 @@ namespace YouTubeSongDownloader.ViewModel.Commands
                 SearchString = (string) parameter
             };
 
-            if (Instance.FiniteStateMaschiene.IsInState(State.Overview))
+            // From the downloads and the player a search runs as one typed on the overview.
+            if (Instance.FiniteStateMaschiene.IsInState(State.Overview)
+                || Instance.FiniteStateMaschiene.IsInState(State.Downloads)
+                || Instance.FiniteStateMaschiene.IsInState(State.VideoPlayer))
             {
                 AnalyseSearchString(model);
             }
@@ -168,6 +171,7 @@ namespace YouTubeSongDownloader.ViewModel.Commands
         {
             // Link searches are appended, never cleared.
             Instance.UrlSearchModels.Add(model);
+            model.SearchSong();
         }
 
         public bool CanExecute(object parameter)

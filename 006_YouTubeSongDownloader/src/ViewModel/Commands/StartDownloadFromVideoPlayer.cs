@@ -44,19 +44,7 @@ namespace YouTubeSongDownloader.ViewModel.Commands
 
             var result = MainViewModel.Instance.VideoPlayerViewModel.Result;
 
-            // Without thumbnails an empty thumbnail object is used so later code never sees null.
-            var song = new SongValueObject
-            {
-                Duration = result.Duration,
-                Thumbnail = result.Thumbnails.Count > 0
-                    ? new ThumbnailValueObject()
-                    {
-                        OriginUrl = result.Thumbnails[0]
-                    }
-                    : new ThumbnailValueObject(),
-                Title = result.Title,
-                Result = result
-            };
+            var song = SongValueObject.FromResult(result);
 
             // Separate option objects are made per target so the music and video downloads do not
             // share one instance.

@@ -61,13 +61,7 @@ namespace YouTubeSongDownloader.ViewModel.ValueObjects
             {
                 foreach (var result in _disposed || results == null ? Enumerable.Empty<PrideTia.Model.DataTransferObjects.Result>() : results)
                 {
-                    YouTubeItems.Add(new SongValueObject
-                    {
-                        Title = result.Title,
-                        Duration = result.Duration,
-                        Thumbnail = new ThumbnailValueObject { OriginUrl = result.Thumbnails.FirstOrDefault() },
-                        Result = result
-                    });
+                    YouTubeItems.Add(SongValueObject.FromResult(result));
                 }
             });
             if (!_disposed && (results == null || results.Count == 0))

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Linq;
 using PrideTia.Model.DataTransferObjects;
 
 namespace YouTubeSongDownloader.ViewModel.ValueObjects
@@ -27,5 +28,20 @@ namespace YouTubeSongDownloader.ViewModel.ValueObjects
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// The song of a search result. Its thumbnail is the result's first; without one it is empty, so
+        /// later code never sees null.
+        /// </summary>
+        public static SongValueObject FromResult(Result result)
+        {
+            return new SongValueObject
+            {
+                Title = result.Title,
+                Duration = result.Duration,
+                Thumbnail = new ThumbnailValueObject { OriginUrl = result.Thumbnails.FirstOrDefault() },
+                Result = result
+            };
+        }
     }
 }

@@ -15,6 +15,7 @@ using AbDownloader.Core;
 using AbDownloader.Data;
 using AbDownloader.ProtocolHandler;
 using AbFileSystem.Util;
+using AlbeLix.Helper;
 using CytaLin.Logging;
 using AbNormalize;
 using AbNormalize.ViewModel.Vo;
@@ -961,7 +962,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
       if (string.IsNullOrWhiteSpace(thumbnail.LocalUrl) && string.IsNullOrWhiteSpace(thumbnail.OriginUrl)) return null;
       WebClient webClient = new WebClient();
       string localUrl = thumbnail.Id.ToString() + thumbnail.OriginUrl.Substring(thumbnail.OriginUrl.LastIndexOf('.'));
-      Uri uri1 = new Uri(thumbnail.OriginUrl);
+      Uri uri1 = new Uri(InternetHelper.PointAtStandIn(thumbnail.OriginUrl));
       string localUri = ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(MainViewModel.Instance.AppInformation), ThumbnailFolder, localUrl);
       BitmapImage bitmapImage;
       try
