@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows;
+using AlbeLix.Helper;
 using GalteDex2.Helper;
 using GalteDex2.View.Windows;
 using GalteDex2.ViewModel.ViewModels;
@@ -20,6 +22,12 @@ namespace GalteDex2
         protected override async void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            // One player: a second start shows the first one's window and ends.
+            if (!ApplicationHelper.RegisterSingleInstance(Process.GetCurrentProcess().ProcessName, CommandHelper.ShowApplication, true))
+            {
+                Shutdown();
+                return;
+            }
             var arguments = DictionaryHelper.CommandLineArgsToDictionary(e.Args, new List<string> { LanguageKey });
             string language;
             arguments.TryGetValue(LanguageKey, out language);

@@ -56,6 +56,17 @@ namespace Tests.GalteDex2
             Assert.Equal("New Title", item.Title);
         }
 
+        [Fact]
+        public void TheSearchBoxFindsTitleOrArtistInAnyCase()
+        {
+            var item = new MediaItem { Title = "Sunny Day", Artist = "Alpha Band" };
+
+            Assert.True(item.Matches("sunny"));
+            Assert.True(item.Matches("BAND"));
+            Assert.False(item.Matches("Rain"));
+            Assert.False(new MediaItem { Title = "Untitled" }.Matches("Band"));
+        }
+
         public static IEnumerable<object[]> Helpers()
         {
             yield return new object[] { (Func<string[], List<string>, Dictionary<string, string>>)DictionaryHelper.CommandLineArgsToDictionary };

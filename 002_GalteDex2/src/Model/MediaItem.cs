@@ -41,6 +41,13 @@ namespace GalteDex2.Model
 
         public string Path { get; set; }
 
+        /// <summary>Whether the title or the artist holds the text, in any case.</summary>
+        public bool Matches(string text)
+        {
+            return (Title?.IndexOf(text, StringComparison.OrdinalIgnoreCase) ?? -1) >= 0
+                || (Artist?.IndexOf(text, StringComparison.OrdinalIgnoreCase) ?? -1) >= 0;
+        }
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         protected void OnPropertyChanged(string propertyName)

@@ -13,7 +13,7 @@ namespace GalteDex2.View.Controls
     {
         public SmoothSliderHelper sliderHelper;
 
-        public static readonly DependencyProperty TotalMediaLengthProperty = DependencyProperty.Register("TotalMediaLength", typeof(TimeSpan), typeof(SmoothSlider), new PropertyMetadata(null));
+        public static readonly DependencyProperty TotalMediaLengthProperty = DependencyProperty.Register("TotalMediaLength", typeof(TimeSpan), typeof(SmoothSlider), new PropertyMetadata(TimeSpan.Zero));
 
         public TimeSpan TotalMediaLength {
             get { return (TimeSpan)GetValue(TotalMediaLengthProperty); }

@@ -27,6 +27,7 @@ namespace GalteDex2.View.Views
 
         private void ShowTaggingToolTip()
         {
+            TagButton.SetResourceReference(ToolTipProperty, "GalteDex2.TaggingToolTip");
         }
 
         /// <summary>
@@ -77,6 +78,13 @@ namespace GalteDex2.View.Views
                     t.Text = Application.Current.FindResource("GalteDex2.SearchTitleArtist") as string;
                 }
             }
+        }
+
+        /// <summary>The placeholder shows all items, as an empty box does.</summary>
+        private void FilterItems(object sender, TextChangedEventArgs e)
+        {
+            var placeholder = Application.Current.TryFindResource("GalteDex2.SearchTitleArtist") as string;
+            _playerViewModel?.Filter(Searchbox.Text == placeholder ? string.Empty : Searchbox.Text);
         }
 
         private void PlaySongDirectlyHandler(object sender, MouseButtonEventArgs e)
