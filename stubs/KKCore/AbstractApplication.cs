@@ -20,10 +20,8 @@ namespace KKCore
     {
         private bool _initialised;
 
-        /// <summary>The application information is there from the start, for the subclass's constructor.</summary>
         protected AbstractApplication()
         {
-            AppInformation = CreateAppInformation();
             ViewHelper.GuiDispatcher = Dispatcher;
         }
 
@@ -79,9 +77,16 @@ namespace KKCore
             return new TipScreenParameter { Text = AppInformation.AppName };
         }
 
-        /// <summary>Runs after a successful registration, before the main window shows.</summary>
+        /// <summary>
+        /// Runs after a successful registration, before the main window shows. The main view model
+        /// gets the application information that MinoDor's start has made.
+        /// </summary>
         protected override void AppInitialization()
         {
+            if (BaseMainViewModel != null)
+            {
+                BaseMainViewModel.AppInformation = AppInformation;
+            }
             // The subclass may hand back null instead of a task.
             OnInitialising()?.Wait();
             _initialised = true;

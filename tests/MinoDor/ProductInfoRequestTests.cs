@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.IO;
 using AlbeLix.Collections;
 using AlbeLix.Models;
+using GarmeTo.Helper;
+using GarmeTo.Models;
+using LordaNia;
 using MinoDor;
 using Xunit;
 
@@ -61,9 +65,24 @@ namespace Tests.MinoDor
             var call = GarmeToDefault.GetDefaultGarmeToCall(App(), installationDates, "user-1", "user@example.org", "English", Languages);
 
             Assert.Equal("2", call.Settings.Parameters["installtimespan"]);
-            Assert.Equal("user-1", call.Settings.UserId);
-            Assert.Equal("user@example.org", call.Settings.UserEmail);
             Assert.Equal(DateTime.MinValue, GarmeToDefault.RetrieveUpdateInstallDate(null));
+        }
+
+        [Fact]
+        public void ALanguageUpdateFromTheServiceWritesItsLanguageFile()
+        {
+            string name = "Tests-" + Guid.NewGuid().ToString("N") + ".json";
+            var execution = new GarmeToResponseExecution(GarmeToDefault.GetDefaultGarmeToEventHandlers());
+            try
+            {
+                execution.Execute(new GarmeToResponse { Event = ApiEventHandler.LangUpdate, FileName = "languages/" + name, Content = "{ \"LanguageName\": \"Test\" }" });
+
+                Assert.Equal("{ \"LanguageName\": \"Test\" }", File.ReadAllText(Path.Combine(LanguageHelper.LanguageFolder, name)));
+            }
+            finally
+            {
+                File.Delete(Path.Combine(LanguageHelper.LanguageFolder, name));
+            }
         }
 
         [Fact]

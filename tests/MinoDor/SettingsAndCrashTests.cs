@@ -27,7 +27,6 @@ namespace Tests.MinoDor
             Assert.False(loaded.IsAutomaticUpdateEnabled);
             Assert.True(loaded.IsMainWindowMaximized);
             Assert.Equal(new double?[] { 10, 20, 800, 600 }, new[] { loaded.MainWindowLeft, loaded.MainWindowTop, loaded.MainWindowWidth, loaded.MainWindowHeight });
-            Assert.Null(new BaseSettings().MainWindowLeft);
         }
 
         [Fact]

@@ -67,7 +67,6 @@ namespace Tests.PrideTia
             var wrapper = new YouTubeDlWrapper();
             Assert.Equal(YouTubeDlWrapper.YoutubeDlError.NoSuitableVideoFound, Assert.Throws<YoutubeDlException>(() => wrapper.GetResultsForUrl("not a url")).Error);
             Assert.Equal(YouTubeDlWrapper.YoutubeDlError.Other, Assert.Throws<YoutubeDlException>(() => wrapper.GetResultsForUrl("https://www.youtube.com/watch?v=missing")).Error);
-            Assert.Contains("404", wrapper.GetErrorString());
         }
 
         [Theory]

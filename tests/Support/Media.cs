@@ -56,7 +56,7 @@ namespace Tests.Support
             string length = seconds.ToString(CultureInfo.InvariantCulture);
             string inputs = (video ? $"-f lavfi -i testsrc=duration={length}:size={width}x{height}:rate=10 " : string.Empty)
                 + (audio ? $"-f lavfi -i sine=duration={length} " : string.Empty);
-            string codecs = (video ? "-c:v libx264 -pix_fmt yuv420p " : string.Empty) + (audio ? (file.EndsWith(".mp3") ? "-c:a libmp3lame " : "-c:a aac ") : string.Empty);
+            string codecs = (video ? (file.EndsWith(".webm") ? "-c:v libvpx " : "-c:v libx264 -pix_fmt yuv420p ") : string.Empty) + (audio ? (file.EndsWith(".mp3") ? "-c:a libmp3lame " : "-c:a aac ") : string.Empty);
             Ffmpeg($"{inputs}{codecs}-shortest \"{file}\"");
             return file;
         }

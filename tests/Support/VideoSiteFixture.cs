@@ -28,6 +28,8 @@ namespace Tests.Support
             Media.Clip(Path.Combine(Folder, "Delta - Sizes Video.480p.mp4"), 640, 480);
             Media.Clip(Path.Combine(Folder, "Delta - Sizes Video.audio.m4a"), video: false);
             Media.Clip(Path.Combine(Folder, "Echo - Radio.mp3"), video: false);
+            Media.Clip(Path.Combine(Folder, "Foxtrot - Web Clip.video.webm"), audio: false);
+            Media.Clip(Path.Combine(Folder, "Foxtrot - Web Clip.audio.m4a"), video: false);
             Media.Clip(Path.Combine(Folder, "[Deleted video].mp4"));
             Directory.CreateDirectory(Path.Combine(Folder, Playlist));
             Media.Clip(Path.Combine(Folder, Playlist, "Gamma - Road One.mp4"));

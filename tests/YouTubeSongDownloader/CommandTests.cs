@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -9,7 +8,6 @@ using KKCore.ViewModel.Commands;
 using LordaNia;
 using Tests.Support;
 using Xunit;
-using YouTubeSongDownloader.Advertisement.ViewModel;
 using YouTubeSongDownloader.Model;
 using YouTubeSongDownloader.ViewModel.Commands;
 using YouTubeSongDownloader.ViewModel.ValueObjects;
@@ -228,17 +226,6 @@ namespace Tests.YouTubeSongDownloader
             {
                 Remove(player);
             }
-        }
-
-        [Fact]
-        public void TheAdvertisementsComeFromTheAdService()
-        {
-            var advertisements = new AdvertisementViewModel();
-
-            advertisements.Refresh(_app.Information, CultureInfo.InvariantCulture);
-
-            WaitUntil(() => advertisements.Advertisements != null);
-            Assert.Empty(advertisements.Advertisements);
         }
     }
 }

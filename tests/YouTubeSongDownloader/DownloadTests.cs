@@ -68,6 +68,17 @@ namespace Tests.YouTubeSongDownloader
         }
 
         [Fact]
+        public async Task AWebmVideoIsCombinedIntoAPlayableWebm()
+        {
+            var item = Finished(Start(new StartDownloadVideoCommand(), await Song("Foxtrot - Web Clip")));
+
+            string file = item.FinalFiles.Single();
+            Assert.EndsWith(".webm", file);
+            Assert.True(Probe(file).HasVideoTrack && Probe(file).HasAudioTrack);
+            Media.Ffmpeg($"-v error -i \"{file}\" -f null -");
+        }
+
+        [Fact]
         public async Task MusicAndVideoGivesBothFiles()
         {
             var song = await Song("Alpha Band - Rainy Video");

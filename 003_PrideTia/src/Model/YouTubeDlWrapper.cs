@@ -250,7 +250,7 @@ namespace PrideTia.Model
             return token.ToString();
         }
 
-        private static string FormatDuration(JToken seconds)
+        internal static string FormatDuration(JToken seconds)
         {
             if (seconds == null || seconds.Type == JTokenType.Null)
                 return string.Empty;

@@ -43,9 +43,7 @@ namespace YouTubeSongDownloader.ViewModel.Commands
                 else
                 {
                     var folder = ApplicationHelper.GetLanguageFolderPath(Instance.AppInformation);
-                    // The folder is passed unquoted, so a path with spaces reaches the translator
-                    // as several arguments.
-                    Process.Start(ApplicationHelper.GetTranslatorPath(), folder);
+                    Process.Start(ApplicationHelper.GetTranslatorPath(), "\"" + folder + "\"");
                 }
             }
         }

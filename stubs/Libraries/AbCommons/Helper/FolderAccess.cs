@@ -1,6 +1,6 @@
 // Stand-in for AbCommons.Helper.FolderAccess (the maker's library, not available): Windows
 // Defender's controlled folder access, read and changed through PowerShell. Where there is no
-// PowerShell, there are no controlled folders, so every program is allowed.
+// PowerShell, or the protection is not on (0 off, 2 audit only, 1 on), every program is allowed.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -13,6 +13,8 @@ namespace AbCommons.Helper
     {
         public static bool IsAllowedToAccessControlledFolder(List<string> programs)
         {
+            if (PowerShell("(Get-MpPreference).EnableControlledFolderAccess")?.Trim() != "1")
+                return true;
             string allowed = PowerShell("(Get-MpPreference).ControlledFolderAccessAllowedApplications");
             return allowed == null || programs.All(program => allowed.IndexOf(program, StringComparison.OrdinalIgnoreCase) >= 0);
         }

@@ -27,7 +27,7 @@ namespace PrideTia.Model.Api.Vevo
                 {
                     Extractor = YouTubeDlWrapper.ExtractorVevo,
                     Title = string.IsNullOrEmpty(artists) ? (string)video["title"] : artists + " - " + (string)video["title"],
-                    Duration = TimeSpan.FromSeconds((int?)video["duration"] ?? 0).ToString(@"m\:ss"),
+                    Duration = YouTubeDlWrapper.FormatDuration(video["duration"]),
                     WebpageUrl = VevoSearcher.Protocol + VevoSearcher.BaseUrl + VevoSearcher.Watch + (string)video["isrc"],
                     platformType = new PlatformTypeObject(PlatformTypeObject.PlatformType.vevo, true)
                 };
