@@ -1,5 +1,6 @@
 // Stand-in for the maker's AbGui library (not available): a panel that shows and hides its
-// content, plainly, without sliding; and a reference to a control whose style others follow.
+// content, plainly, without sliding; and a reference to a control for its style, which nothing
+// here reads.
 using System.Windows;
 using System.Windows.Controls;
 
@@ -30,11 +31,6 @@ namespace AbGui.Util
     {
         public MagicStyleReference(UserControl control)
         {
-            Control = control;
         }
-
-        public UserControl Control { get; }
-
-        public Style Style => Control.Style;
     }
 }

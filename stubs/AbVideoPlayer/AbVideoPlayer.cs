@@ -30,11 +30,6 @@ namespace AbVideoPlayer.ViewModels
             Source = source;
             IsStoped = false;
         }
-
-        public void Stop()
-        {
-            IsStoped = true;
-        }
     }
 }
 

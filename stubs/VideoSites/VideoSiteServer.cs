@@ -20,7 +20,7 @@ namespace VideoSites
 {
     public class VideoSiteServer : IDisposable
     {
-        public const int PageSize = 4;
+        private const int PageSize = 4;
 
         private readonly Catalogue _catalogue;
         private readonly HttpListener _listener = new HttpListener();
@@ -46,8 +46,6 @@ namespace VideoSites
 
         /// <summary>Media are sent at this many bytes a second; 0 sends them at once.</summary>
         public int BytesPerSecond { get; set; }
-
-        public Catalogue Catalogue => _catalogue;
 
         public void Dispose()
         {
@@ -123,7 +121,6 @@ namespace VideoSites
                 html.Append("<li><div class=\"yt-lockup yt-lockup-video\">")
                     .Append($"<h3 class=\"yt-lockup-title\"><a href=\"/watch?v={entry.Id}\" title=\"{Encode(entry.Name)}\">{Encode(entry.Name)}</a></h3>")
                     .Append($"<span class=\"video-time\">{entry.DurationText}</span>")
-                    .Append($"<span class=\"yt-thumb video-thumb\"><img src=\"/vi/{entry.Id}/mqdefault.jpg\"></span>")
                     .Append("</div></li>");
             }
             html.Append("</ol><div class=\"search-pager\">");
@@ -154,8 +151,7 @@ namespace VideoSites
         private string WatchPage(CatalogueEntry entry)
         {
             string tag = entry.Sources.Any(source => source.HasVideo) ? "video" : "audio";
-            var html = new StringBuilder($"<!DOCTYPE html><html><head><title>{Encode(entry.Name)}</title>")
-                .Append($"<meta property=\"og:title\" content=\"{Encode(entry.Name)}\"></head><body>")
+            var html = new StringBuilder($"<!DOCTYPE html><html><head><title>{Encode(entry.Name)}</title></head><body>")
                 .Append($"<{tag} controls poster=\"/vi/{entry.Id}/mqdefault.jpg\">");
             for (int index = 0; index < entry.Sources.Count; index++)
             {
@@ -205,7 +201,6 @@ namespace VideoSites
             var tracks = Release(releaseId).Select(entry => new JObject
             {
                 ["title"] = entry.Title,
-                ["length"] = (int)(entry.Duration * 1000),
                 ["artist-credit"] = ArtistCredit(entry.Artist)
             });
             return new JObject { ["media"] = new JArray(new JObject { ["tracks"] = new JArray(tracks) }) }.ToString();

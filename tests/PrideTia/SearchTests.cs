@@ -67,7 +67,8 @@ namespace Tests.PrideTia
             Result result = results.Single();
             Assert.False(result.IsShallow);
             Assert.Equal(YouTubeDlWrapper.ExtractorYouTube, result.Extractor);
-            Assert.StartsWith("Alpha Band - Sunny Video", result.Title);
+            // yt-dlp reads the page with its html5 extractor, which numbers the media it finds: " (1)".
+            Assert.Equal("Alpha Band - Sunny Video (1)", result.Title);
             Assert.All(result.Formats, format => Assert.StartsWith(_sites.Server.BaseUrl, format.Url));
             Assert.Equal(0, result.BestVideoFormat);
             Assert.Equal(0, result.BestVideoFormatWithAudio);

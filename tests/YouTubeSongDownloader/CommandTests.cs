@@ -79,7 +79,7 @@ namespace Tests.YouTubeSongDownloader
             var linkSearch = _main.UrlSearchModels.Last();
             Assert.Equal(link, linkSearch.SearchString);
             WaitUntil(() => linkSearch.Results != null);
-            Assert.StartsWith("Beta Crew - Video Day", linkSearch.Results.Single().Results.Single().Title);
+            Assert.Equal("Beta Crew - Video Day (1)", linkSearch.Results.Single().Results.Single().Title);
 
             Fire(StateMaschiene.Event.SearchAlbum);
             search.Execute("first nothing");

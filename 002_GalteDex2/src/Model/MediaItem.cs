@@ -1,30 +1,25 @@
 using System;
 using System.ComponentModel;
 
-namespace GalteDex2.Model
-{
+namespace GalteDex2.Model {
     /// <summary>One media file of the library; the list shows its public properties.</summary>
-    public class MediaItem : INotifyPropertyChanged
-    {
+    public class MediaItem : INotifyPropertyChanged {
         private string _title;
         private string _artist;
         private string _album;
         private bool _isPlaying;
 
-        public string Title
-        {
+        public string Title {
             get { return _title; }
             set { _title = value; OnPropertyChanged(nameof(Title)); }
         }
 
-        public string Artist
-        {
+        public string Artist {
             get { return _artist; }
             set { _artist = value; OnPropertyChanged(nameof(Artist)); }
         }
 
-        public string Album
-        {
+        public string Album {
             get { return _album; }
             set { _album = value; OnPropertyChanged(nameof(Album)); }
         }
@@ -33,8 +28,7 @@ namespace GalteDex2.Model
 
         public MediaFilterType FilterType { get; set; }
 
-        public bool IsPlaying
-        {
+        public bool IsPlaying {
             get { return _isPlaying; }
             set { _isPlaying = value; OnPropertyChanged(nameof(IsPlaying)); }
         }
@@ -42,16 +36,14 @@ namespace GalteDex2.Model
         public string Path { get; set; }
 
         /// <summary>Whether the title or the artist holds the text, in any case.</summary>
-        public bool Matches(string text)
-        {
+        public bool Matches(string text) {
             return (Title?.IndexOf(text, StringComparison.OrdinalIgnoreCase) ?? -1) >= 0
                 || (Artist?.IndexOf(text, StringComparison.OrdinalIgnoreCase) ?? -1) >= 0;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        protected void OnPropertyChanged(string propertyName)
-        {
+        protected void OnPropertyChanged(string propertyName) {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }

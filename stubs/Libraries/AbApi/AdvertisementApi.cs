@@ -9,9 +9,6 @@ namespace AbApi.Model.DataTransferObjects.Responses
 {
     public class Advertisement
     {
-        public string Title { get; set; }
-        public string ImageUrl { get; set; }
-        public string TargetUrl { get; set; }
     }
 }
 

@@ -11,15 +11,14 @@ namespace Artefact.Animation
     public class Timeout
     {
         private readonly int _milliseconds;
+        private readonly bool _runOnGuiThread;
         private Action _onComplete;
 
         public Timeout(int milliseconds, bool runOnGuiThread)
         {
             _milliseconds = milliseconds;
-            RunOnGuiThread = runOnGuiThread;
+            _runOnGuiThread = runOnGuiThread;
         }
-
-        public bool RunOnGuiThread { get; }
 
         public Timeout OnComplete(Action onComplete)
         {
@@ -31,7 +30,7 @@ namespace Artefact.Animation
         {
             Task.Delay(_milliseconds).ContinueWith(_ =>
             {
-                if (RunOnGuiThread)
+                if (_runOnGuiThread)
                     ViewHelper.ExecuteOnGuiThread(() => _onComplete?.Invoke());
                 else
                     _onComplete?.Invoke();

@@ -32,13 +32,13 @@ namespace ZetaLongPaths
 
         public static FileInfo[] GetFiles(string folderPath, string pattern) => new DirectoryInfo(folderPath).GetFiles(pattern);
 
-        /// <summary>An open handle that a FileStream built on it owns (and closes).</summary>
+        /// <summary>
+        /// An open handle that a FileStream built on it owns (and closes). The one way it is asked
+        /// for: an existing file, read, shared for reading.
+        /// </summary>
         public static SafeFileHandle CreateFileHandle(string filePath, Native.CreationDisposition creationDisposition, Native.FileAccess fileAccess, Native.FileShare fileShare)
         {
-            var stream = new FileStream(filePath,
-                creationDisposition == Native.CreationDisposition.OpenExisting ? FileMode.Open : FileMode.OpenOrCreate,
-                fileAccess == Native.FileAccess.GenericRead ? System.IO.FileAccess.Read : System.IO.FileAccess.ReadWrite,
-                fileShare == Native.FileShare.Read ? System.IO.FileShare.Read : System.IO.FileShare.None);
+            var stream = new FileStream(filePath, FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
             // The handle outlives this stream object.
             System.GC.SuppressFinalize(stream);
             return stream.SafeFileHandle;
@@ -50,19 +50,16 @@ namespace ZetaLongPaths.Native
 {
     public enum CreationDisposition
     {
-        OpenExisting,
-        OpenAlways
+        OpenExisting
     }
 
     public enum FileAccess
     {
-        GenericRead,
-        GenericWrite
+        GenericRead
     }
 
     public enum FileShare
     {
-        Read,
-        None
+        Read
     }
 }

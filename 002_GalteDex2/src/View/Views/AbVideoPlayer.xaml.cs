@@ -1,8 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-
-
-
 using GalteDex2.Model;
 using GalteDex2.ViewModel.ViewModels;
 using Microsoft.Win32;

@@ -1,10 +1,9 @@
-using System.ComponentModel;
 using GalteDex2.Model;
 
 namespace GalteDex2.ViewModel.ViewModels
 {
     /// <summary>Edits an audio item's title, artist and album and saves them into its file.</summary>
-    public class TagViewModel : INotifyPropertyChanged
+    public class TagViewModel
     {
         private readonly AudioItem _item;
 
@@ -35,8 +34,5 @@ namespace GalteDex2.ViewModel.ViewModels
             _item.Artist = Artist;
             _item.Album = Album;
         }
-
-        // The fields are only edited through their bindings, so nothing is raised.
-        public event PropertyChangedEventHandler PropertyChanged;
     }
 }

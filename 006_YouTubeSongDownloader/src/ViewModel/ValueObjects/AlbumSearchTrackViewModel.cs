@@ -20,10 +20,7 @@ namespace YouTubeSongDownloader.ViewModel.ValueObjects
         public AlbumSearchTrackViewModel(ReleaseTrack track, AlbumSearchReleaseViewModel release)
         {
             _track = track;
-            Release = release;
         }
-
-        public AlbumSearchReleaseViewModel Release { get; }
 
         public string Title => _track.Title;
 

@@ -1,4 +1,3 @@
-using System;
 using AbCommons.Helper;
 
 namespace YouTubeSongDownloader.ViewModel.ValueObjects
@@ -7,16 +6,10 @@ namespace YouTubeSongDownloader.ViewModel.ValueObjects
     {
         public ErrorValueObject(ErrorValuePriority priority, ErrorValueReason reason)
         {
-            Priority = priority;
             Reason = reason;
-            Time = DateTime.Now;
         }
 
-        public ErrorValuePriority Priority { get; }
-
         public ErrorValueReason Reason { get; }
-
-        public DateTime Time { get; }
 
         public string Text => ViewHelper.GetLanguageResourceString("YouTubeSongDownloader.Error." + Reason);
     }
