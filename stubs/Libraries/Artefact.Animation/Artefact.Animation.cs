@@ -1,6 +1,6 @@
-// Stand-in for the Artefact.Animation package (not served here): a timer that calls back once, and
-// eases that set their end value after their time and then report completion. Nothing is drawn in
-// between.
+// Stand-in for the Artefact.Animation package (not served here): a timer that calls back once unless
+// stopped, and eases that set their end value after their time and then report completion. Nothing
+// is drawn in between.
 using System;
 using System.Threading.Tasks;
 using System.Windows;
@@ -13,6 +13,7 @@ namespace Artefact.Animation
         private readonly int _milliseconds;
         private readonly bool _runOnGuiThread;
         private Action _onComplete;
+        private int _run;
 
         public Timeout(int milliseconds, bool runOnGuiThread)
         {
@@ -28,13 +29,26 @@ namespace Artefact.Animation
 
         public void Start()
         {
+            // Only the latest start calls back; Stop and each new start leave earlier ones behind.
+            var run = ++_run;
             Task.Delay(_milliseconds).ContinueWith(_ =>
             {
                 if (_runOnGuiThread)
-                    ViewHelper.ExecuteOnGuiThread(() => _onComplete?.Invoke());
+                    ViewHelper.ExecuteOnGuiThread(() => Complete(run));
                 else
-                    _onComplete?.Invoke();
+                    Complete(run);
             });
+        }
+
+        public void Stop()
+        {
+            _run++;
+        }
+
+        private void Complete(int run)
+        {
+            if (run == _run)
+                _onComplete?.Invoke();
         }
     }
 

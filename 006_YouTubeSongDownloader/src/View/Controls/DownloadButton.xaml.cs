@@ -33,7 +33,9 @@ namespace YouTubeSongDownloader.View.Controls
             DataContextChanged += OnDataContextChanged;
             _timeout = new Timeout(4000, true).OnComplete(delegate
             {
-                Close();
+                // A button whose pop-up is already closed must not close another button's pop-up.
+                if (IsOpen)
+                    Close();
             });
 
             MainViewModel.Instance.PropertyChanged += StateModelOnPropertyChanged;
@@ -154,10 +156,12 @@ namespace YouTubeSongDownloader.View.Controls
 
         private void OnMouseLeave(object sender, MouseEventArgs e)
         {
+            _timeout.Start();
         }
 
         private void OnMouseEnter(object sender, MouseEventArgs e)
         {
+            _timeout.Stop();
         }
 
         #endregion
