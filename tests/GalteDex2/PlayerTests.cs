@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using GalteDex2.AsyncWorker;
 using GalteDex2.Helper;
 using GalteDex2.Model;
 using GalteDex2.Service;
@@ -37,6 +39,31 @@ namespace Tests.GalteDex2
             Assert.Equal("Band", song.Artist);
             Assert.InRange(song.Duration.TotalSeconds, 1.5, 2.5);
             Assert.Equal(MediaFilterType.Audio_Video, loaded.Single(item => item.Title == "clip").FilterType);
+        }
+
+        [Fact]
+        public void ARescanSkipsAMissingFolderAndForgetsRemovedFiles()
+        {
+            string music = Media.NewTempFolder();
+            string kept = Media.Clip(Path.Combine(music, "kept.m4a"), video: false);
+            string removed = Media.Clip(Path.Combine(music, "removed.m4a"), video: false);
+            List<MediaItem> loaded = null;
+            var done = new AutoResetEvent(false);
+            // The folder may vanish after the player has checked it, before the scan reads it.
+            var worker = new CollectMediaItemsBackgroundworker(new List<string> { Path.Combine(music, "missing"), music }, CytaLin.Logging.Log.Instance)
+            {
+                ScanFinished = items => { loaded = items; done.Set(); }
+            };
+            MethodInfo execute = typeof(CollectMediaItemsBackgroundworker).GetMethod("Execute", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            execute.Invoke(worker, null);
+            Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
+            Assert.Equal(2, loaded.Count);
+
+            File.Delete(removed);
+            execute.Invoke(worker, null);
+            Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
+            Assert.Equal(new[] { kept }, loaded.Select(item => item.Path));
         }
 
         [Fact]
@@ -84,11 +111,12 @@ namespace Tests.GalteDex2
             Assert.Equal(new[] { "English", "/music/a b.mp3", "/music", "/videos" }, player.Keys);
             Assert.All(player.Values, Assert.Null);
 
-            var options = read(new[] { "Language=Deutsch", "Mode=x", "mode=y", "title=\"My", "Long", "Song\"", "open=\"never closed" }, known);
+            var options = read(new[] { "Language=Deutsch", "Mode=x", "mode=y", "title=\"My", "Long", "Song\"", "link=http://host/watch?v=a=b", "open=\"never closed" }, known);
             Assert.Equal("Deutsch", options["language"]);
             Assert.Equal("x", options["Mode"]);
             Assert.Equal("y", options["mode"]);
             Assert.Equal("My Long Song", options["title"]);
+            Assert.Equal("http://host/watch?v=a=b", options["link"]);
             Assert.False(options.ContainsKey("open"));
         }
     }

@@ -36,9 +36,9 @@ namespace GalteDex.Helper
                         {
                             if (string.IsNullOrEmpty(cliParameterValueIsSpanning))
                             {
-                                // Only the first two parts are used, so "a=b=c" gives key "a" and
-                                // value "b".
-                                string[] splittedCliArg = s.Split('=');
+                                // Only the first '=' splits, so "a=b=c" gives key "a" and value
+                                // "b=c".
+                                string[] splittedCliArg = s.Split(new[] { '=' }, 2);
                                 string cliParameterKey = splittedCliArg[0];
                                 string cliParameterValue = splittedCliArg[1];
                                 // A value that opens with a quote but does not close it starts

@@ -91,6 +91,7 @@ namespace GalteDex.Model
             // disposed source.
             DisposeSoundOut();
             _soundSource?.Dispose();
+            _soundSource = null;
 
             try
             {
@@ -118,7 +119,7 @@ namespace GalteDex.Model
         }
         /// <summary>
         /// Unhooks Stopped before calling Stop so that replacing the output does not raise
-        /// OnPlaybackStopped. The output object itself is not disposed here.
+        /// OnPlaybackStopped. The output is then disposed and released.
         /// </summary>
         private void DisposeSoundOut()
         {
@@ -129,6 +130,8 @@ namespace GalteDex.Model
 
                 _soundOut.Stopped -= _soundOut_Stopped;
                 _soundOut.Stop();
+                _soundOut.Dispose();
+                _soundOut = null;
             }
         }
         /// <summary>
@@ -230,9 +233,8 @@ namespace GalteDex.Model
             set
             {
                 _volume = Math.Min(1.0f, Math.Max(value / 100.0f, 0.0f));
-                // A stopped output keeps its old volume, but the stored value is applied at the
-                // next InitializeSoundOut.
-                if (_soundOut != null && _soundOut.PlaybackState != PlaybackState.Stopped)
+                // The stored value is also applied at the next InitializeSoundOut.
+                if (_soundOut != null)
                 {
                     _soundOut.Volume = Math.Min(1.0f, Math.Max(value / 100.0f, 0.0f));
                 }

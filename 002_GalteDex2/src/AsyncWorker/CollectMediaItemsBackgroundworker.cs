@@ -43,6 +43,8 @@ namespace GalteDex2.AsyncWorker {
 
         private void ScanLibraryOperation(object sender, DoWorkEventArgs e) {
             log.Debug("Fetching songs");
+            // Each scan starts empty, so files removed since an earlier scan are not reported.
+            mediaItems = new List<MediaItem>();
 
             foreach (var libraryPath in libraries) {
                 mediaItems.AddRange(GetMediaItems(libraryPath));
@@ -62,6 +64,7 @@ namespace GalteDex2.AsyncWorker {
         private List<MediaItem> GetMediaItems(string folderPath) {
             if (!Directory.Exists(folderPath)) {
                 log.Error("Directory not found: " + folderPath);
+                return new List<MediaItem>();
             }
 
             List<MediaItem> songsOnFolder = new List<MediaItem>();

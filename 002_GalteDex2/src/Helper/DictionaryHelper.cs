@@ -29,7 +29,7 @@ namespace GalteDex2.Helper {
                         else {
                             // An empty accumulator means no quoted value is open.
                             if (string.IsNullOrEmpty(valueMultiWordValue)) {
-                                string[] parts = arg.Split('=');
+                                string[] parts = arg.Split(new[] { '=' }, 2);
                                 string key = parts[0];
                                 // The argument contains '=', so parts[1] always exists.
                                 string value = parts[1];
