@@ -72,6 +72,7 @@ namespace Tests.PrideTia
         [Theory]
         [InlineData("https://www.youtube.com/watch?v=abc&list=PL1", "https://www.youtube.com/playlist?list=PL1")]
         [InlineData("youtu.be/abc?list=PL2&t=7", "https://www.youtube.com/playlist?list=PL2")]
+        [InlineData("https://www.youtube.com/watch?v=abc&t=7&list=PL3", "https://www.youtube.com/playlist?list=PL3")]
         [InlineData("https://www.youtube.com/watch?v=abc&list=RDabc", null)]
         [InlineData("youtu.be/abc?list=RDabc&t=7", null)]
         [InlineData("https://www.youtube.com/watch?v=abc", null)]
@@ -92,6 +93,8 @@ namespace Tests.PrideTia
             var vevo = new VevoSearcher();
             Assert.Equal("USX123", vevo.GetVideoId(vevo.GetUrlForVideo("USX123")));
             Assert.Null(vevo.GetVideoId("https://www.youtube.com/watch?v=abc"));
+            Assert.True(vevo.IsDirectUrl(vevo.GetUrlForVideo("USX123")));
+            Assert.False(vevo.IsDirectUrl("vevo"));
         }
     }
 }

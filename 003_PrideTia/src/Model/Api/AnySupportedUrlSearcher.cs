@@ -196,7 +196,7 @@ namespace PrideTia.Model.Api
                 }
                 pageNumber++;
             }
-            return results;
+            return results.Take(maxResults).ToList();
         }
 
         // searches with direct url to youtube result

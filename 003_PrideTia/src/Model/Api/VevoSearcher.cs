@@ -52,9 +52,7 @@ namespace PrideTia.Model.Api
         // bad logic - as possible fallback
         public bool IsDirectUrl(string url)
         {
-            // Tests whether the url is a substring of the host name, not the other way round, so a
-            // full link never matches.
-            if (BaseUrl.Contains(url) && !string.IsNullOrWhiteSpace(url))
+            if (!string.IsNullOrWhiteSpace(url) && url.Contains(BaseUrl))
                 return true;
             return false;
         }

@@ -41,10 +41,11 @@ namespace PrideTia.Model.Api
             // does not split.
             if (str.ToLower().Contains("list="))
             {
-                // Splitting on "list=" and "&" puts the part before the list in [0] and the list
-                // id in [1]; e.g. "youtu.be/abc?list=PL1&t=7" gives ["youtu.be/abc?", "PL1",
-                // "t=7"].
-                var splitted = str.Split(new string[] { "list=", "&" }, StringSplitOptions.RemoveEmptyEntries);
+                // Splitting on "list=", each part cut at its first "&", puts the part before the
+                // list in [0] and the list id in [1], wherever the list stands among the
+                // parameters; e.g. "youtube.com/watch?v=abc&t=7&list=PL1" gives
+                // ["youtube.com/watch?v=abc", "PL1"].
+                var splitted = str.Split(new string[] { "list=" }, StringSplitOptions.RemoveEmptyEntries).Select(part => part.Split('&')[0]).ToArray();
                 if(splitted != null && splitted.Length >= 2)
                 {
                     var containsSearchLink = splitted[0].Split(new string[] { "?v=" }, StringSplitOptions.RemoveEmptyEntries);
