@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Globalization;
 using GarmeTo.Helper;
 using GarmeTo.Interfaces;
 using GarmeTo.Models;
@@ -59,9 +60,10 @@ namespace MinoDor
 
         public static GarmeToRequestSettings DefaultRequestSettings(AppInformation appInformation, SerializableDictionary<string, DateTime> installationDates, string userId, string userEmail, string selectedLanguage, Dictionary<string, float> supportedLanguages, bool sendAnalyticsWithoutTimeRestrictions = false)
         {
-            // A null or empty date map gives DateTime.MinValue rather than null, so the span is
-            // then measured from MinValue instead of from now.
-            var defaultRequestSettings = DefaultRequestSettings(appInformation, selectedLanguage, supportedLanguages, RetrieveUpdateInstallDate(installationDates));
+            // A null or empty date map gives DateTime.MinValue, which is passed on as no date, so
+            // the span is then zero.
+            var installDate = RetrieveUpdateInstallDate(installationDates);
+            var defaultRequestSettings = DefaultRequestSettings(appInformation, selectedLanguage, supportedLanguages, installDate == DateTime.MinValue ? (DateTime?)null : installDate);
             return new GarmeToRequestSettings(defaultRequestSettings, userId, userEmail);
         }
 
@@ -155,7 +157,7 @@ namespace MinoDor
 
         /// <summary>
         /// Builds "key,value" pairs joined by ";"; for example, {en:1.2, de:1} gives "en,1.2;de,1".
-        /// The floats are formatted with the current culture. Keys that contain the given text
+        /// The floats are formatted with the invariant culture. Keys that contain the given text
         /// (ignoring case) are written twice in a row.
         /// </summary>
         private static string GenerateSupportedLanguageString(Dictionary<string, float> languages)
@@ -168,10 +170,10 @@ namespace MinoDor
                     result += ";";
                 else
                     first = false;
-                result += $"{language.Key},{language.Value}";
+                result += $"{language.Key},{language.Value.ToString(CultureInfo.InvariantCulture)}";
                 if (language.Key.ToLower().Contains("TorteTro".ToLower()))
                 {
-                    result += $";{language.Key},{language.Value}";
+                    result += $";{language.Key},{language.Value.ToString(CultureInfo.InvariantCulture)}";
                 }
             }
             return result;

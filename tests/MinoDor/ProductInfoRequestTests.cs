@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using AlbeLix.Collections;
 using AlbeLix.Models;
 using GarmeTo.Helper;
@@ -49,6 +51,23 @@ namespace Tests.MinoDor
         }
 
         [Fact]
+        public void LanguageVersionsAreSentWithAPointWhateverTheCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                NameValueCollection request = GarmeToDefault.DefaultRequestSettings(App(), "English", new Dictionary<string, float> { { "English", 1.5f }, { "Deutsch", 1 } });
+
+                Assert.Equal("English,1.5;Deutsch,1", request["langs"]);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void TheCdAffiliateAlwaysSendsAFixedSpan()
         {
             NameValueCollection request = GarmeToDefault.DefaultRequestSettings(App("CD"), "English", Languages, DateTime.Now.AddDays(-3));
@@ -66,6 +85,7 @@ namespace Tests.MinoDor
 
             Assert.Equal("2", call.Settings.Parameters["installtimespan"]);
             Assert.Equal(DateTime.MinValue, GarmeToDefault.RetrieveUpdateInstallDate(null));
+            Assert.Equal("0", GarmeToDefault.GetDefaultGarmeToCall(App(), null, "user-1", "user@example.org", "English", Languages).Settings.Parameters["installtimespan"]);
         }
 
         [Fact]
