@@ -219,8 +219,10 @@ namespace Tests.YouTubeSongDownloader
                 new OpenGalteDexCommand().Execute(item);
 
                 string music = _main.Settings.MusicDownloadFolder, videos = _main.Settings.VideoDownloadFolder;
-                WaitUntil(() => Starts(player).Length == 2);
-                Assert.Equal(new[] { $"English|{song}|{music}|{videos}", $"English|{music}|{videos}" }.OrderBy(start => start), Starts(player));
+                WaitUntil(() => Starts(player).Length == 1);
+                // A second start, with the folders alone, would have been seen by now.
+                Thread.Sleep(1000);
+                Assert.Equal(new[] { $"English|{song}|{music}|{videos}" }, Starts(player));
             }
             finally
             {

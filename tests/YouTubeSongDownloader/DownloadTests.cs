@@ -183,6 +183,14 @@ namespace Tests.YouTubeSongDownloader
                 Thread.Sleep(100);
             Assert.Equal(before + 1, ErrorsOf(ErrorValueReason.NoSuitableVideoFormatFound));
             Assert.Null(item.DownloadItem);
+
+            // Asked for music and video, it still gives its music.
+            var options = MainViewModel.Instance.Settings.GenerateDefaultPostProcessOptions();
+            options.TargetMedia = PostProcessValueObject.Target.MusicAndVideo;
+            int count = Model.Downloads.Count;
+            Model.StartDownloadProcess(await Song("Echo - Radio"), options);
+            Assert.Equal(Path.Combine(MusicFolder, "Echo - Radio.mp3"), Finished(Model.Downloads[count]).FinalFiles.Single());
+            Assert.Equal(before + 2, ErrorsOf(ErrorValueReason.NoSuitableVideoFormatFound));
         }
 
         [Fact]

@@ -38,7 +38,10 @@ namespace YouTubeSongDownloader.View.Controls
                     Close();
             });
 
-            MainViewModel.Instance.PropertyChanged += StateModelOnPropertyChanged;
+            // Attached only while the button is in the window, so the view model keeps no removed
+            // button alive.
+            Loaded += (sender, args) => MainViewModel.Instance.PropertyChanged += StateModelOnPropertyChanged;
+            Unloaded += (sender, args) => MainViewModel.Instance.PropertyChanged -= StateModelOnPropertyChanged;
             IsVisibleChanged += OnIsVisibleChanged;
         }
 

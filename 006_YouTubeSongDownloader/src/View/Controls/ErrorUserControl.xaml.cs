@@ -16,10 +16,14 @@ namespace YouTubeSongDownloader.View.Controls
     {
         public static readonly DependencyProperty IsActiveProperty = DependencyProperty.Register("IsActive", typeof(bool), typeof(ErrorUserControl), new PropertyMetadata(false, IsActiveChangedCallback));
         private System.Windows.Media.SolidColorBrush _checkMarkColor;
+        private readonly Timeout _timeout = new Timeout(15000, true).OnComplete(delegate
+        {
+            MainViewModel.Instance.ErrorModel.IsError = false;
+        });
 
         /// <summary>
-        /// Every change slides the notice in or out. Activating it also starts a new 15000 ms
-        /// timeout that clears IsError on the main view model.
+        /// Every change slides the notice in or out. Activating it also starts the control's 15000 ms
+        /// timeout anew, which clears IsError on the main view model.
         /// </summary>
         private static void IsActiveChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -27,10 +31,7 @@ namespace YouTubeSongDownloader.View.Controls
 
             if ((bool)e.NewValue)
             {
-                new Timeout(15000, true).OnComplete(delegate
-                {
-                    MainViewModel.Instance.ErrorModel.IsError = false;
-                }).Start();
+                ((ErrorUserControl)d)._timeout.Start();
             }
         }
 

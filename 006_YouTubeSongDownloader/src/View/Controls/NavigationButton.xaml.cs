@@ -51,8 +51,10 @@ namespace YouTubeSongDownloader.View.Controls
             if (dependencyPropertyChangedEventArgs.NewValue == null)
                 return;
 
+            // The handler moves from the previous item to the new one.
+            if (NavigationValueObject != null)
+                NavigationValueObject.PropertyChanged -= NavigationValueObjectOnPropertyChanged;
             NavigationValueObject = (NavigationValueObject)dependencyPropertyChangedEventArgs.NewValue;
-            // A handler is attached for each new non-null DataContext.
             NavigationValueObject.PropertyChanged += NavigationValueObjectOnPropertyChanged;
       
             // Without a LabelReference, RunLabel keeps its current text.

@@ -23,6 +23,7 @@ namespace YouTubeSongDownloader.View.Controls {
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs) {
             if (dependencyPropertyChangedEventArgs.OldValue != null) {
                 var mainViewModel = (MainViewModel)dependencyPropertyChangedEventArgs.OldValue;
+                mainViewModel.PropertyChanged -= this.ModelOnPropertyChanged;
                 if (mainViewModel.DownloadModel.Downloads != null) {
                     mainViewModel.DownloadModel.Downloads.CollectionChanged -= this.DownloadsOnCollectionChanged;
                 }
@@ -42,8 +43,10 @@ namespace YouTubeSongDownloader.View.Controls {
             if (propertyChangedEventArgs.PropertyName != "Downloads") {
                 return;
             }
-            // This subscribes through the singleton rather than the sender, and each "Downloads"
-            // change adds one more subscription.
+            // This subscribes through the singleton rather than the sender, once however often
+            // "Downloads" changes.
+            MainViewModel.Instance.DownloadModel.Downloads.CollectionChanged -=
+                this.DownloadsOnCollectionChanged;
             MainViewModel.Instance.DownloadModel.Downloads.CollectionChanged +=
                 this.DownloadsOnCollectionChanged;
         }

@@ -63,14 +63,14 @@ namespace YouTubeSongDownloader.ViewModel.Commands
                     LordaNia.LanguageHelper.Instance.SelectedLanguage.LanguageName + additionalFiles +
                     " \"" + Instance.Settings.MusicDownloadFolder + "\" " + "\"" +
                     Instance.Settings.VideoDownloadFolder + "\"");
+                return;
             }
             catch
             {
                 //If this goes wrong... Thats OK :)
             }
 
-            // Runs even when the item launch above throws, so a second player launch follows the
-            // first.
+            // Only when the item launch above throws are just the folders opened.
             OpenMusicFolder();
         }
 

@@ -123,12 +123,12 @@ namespace YouTubeSongDownloader.ViewModel.ValueObjects
                 return;
 
             _cancelTokenSourceLoadingTracks = new CancellationTokenSource();
+            var ct = _cancelTokenSourceLoadingTracks.Token;
             IsTracksLoading = true;
             try
             {
-                // StartNew with an async lambda returns a Task of Task; awaiting it finishes at
-                // the lambda's first await, so the GUI update and IsTracksLoading = false can
-                // still be pending when Tracks is announced below.
+                // StartNew with an async lambda returns a Task of Task; Unwrap makes the await
+                // below finish only after the GUI update and IsTracksLoading = false.
                 await Task.Factory.StartNew(async () =>
                 {
                     List<ReleaseTrack> tracks;
@@ -144,6 +144,8 @@ namespace YouTubeSongDownloader.ViewModel.ValueObjects
                         MainViewModel.Instance.ErrorModel?.AddError(new ErrorValueObject(ErrorValuePriority.Medium, ErrorValueReason.InernetConnectionIssue));
                     }
 
+                    // Dispose or a newer load cancels this one, which then drops its tracks.
+                    if (ct.IsCancellationRequested) return;
                     _release.ReleaseTracks = tracks;
                     _release.ReleaseTracksLoaded = true;
                     await ViewHelper.AwaitExecuteOnGuiThread(() =>
@@ -164,7 +166,7 @@ namespace YouTubeSongDownloader.ViewModel.ValueObjects
                         }
                     });
                     IsTracksLoading = false;
-                }, _cancelTokenSourceLoadingTracks.Token).ContinueWith((d) => _cancelTokenSourceLoadingTracks = null, _cancelTokenSourceLoadingTracks.Token);
+                }, _cancelTokenSourceLoadingTracks.Token).Unwrap().ContinueWith((d) => _cancelTokenSourceLoadingTracks = null, _cancelTokenSourceLoadingTracks.Token);
                 InvokePropertyChanged("Tracks");
             }
             catch (TaskCanceledException)

@@ -108,8 +108,10 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
         List<string> filesToTransfer = new List<string>();
         List<string> filesToDelete = new List<string>();
         
-        if (item.PostProcessValueObject.TargetMedia == PostProcessValueObject.Target.Video ||
-            item.PostProcessValueObject.TargetMedia == PostProcessValueObject.Target.MusicAndVideo)
+        // Without a downloaded video track there is no video to deliver.
+        if ((item.PostProcessValueObject.TargetMedia == PostProcessValueObject.Target.Video ||
+            item.PostProcessValueObject.TargetMedia == PostProcessValueObject.Target.MusicAndVideo) &&
+            GetVideoFromDownloadItemValueObject(item) != null)
         {
           string videoFile = GetVideoFromDownloadItemValueObject(item).Item1.DownloadData.FileDestination;
           bool shouldCombine = VideoAndAudioHasToBeCombined(item);
@@ -961,18 +963,22 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
     {
       if (string.IsNullOrWhiteSpace(thumbnail.LocalUrl) && string.IsNullOrWhiteSpace(thumbnail.OriginUrl)) return null;
       WebClient webClient = new WebClient();
-      string localUrl = thumbnail.Id.ToString() + thumbnail.OriginUrl.Substring(thumbnail.OriginUrl.LastIndexOf('.'));
-      Uri uri1 = new Uri(InternetHelper.PointAtStandIn(thumbnail.OriginUrl));
-      string localUri = ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(MainViewModel.Instance.AppInformation), ThumbnailFolder, localUrl);
       BitmapImage bitmapImage;
       try
       {
+        string localUrl = thumbnail.Id.ToString() + thumbnail.OriginUrl.Substring(thumbnail.OriginUrl.LastIndexOf('.'));
+        Uri uri1 = new Uri(InternetHelper.PointAtStandIn(thumbnail.OriginUrl));
+        string localUri = ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(MainViewModel.Instance.AppInformation), ThumbnailFolder, localUrl);
         await webClient.DownloadFileTaskAsync(uri1, localUri);
         bitmapImage = new BitmapImage(new Uri(localUri));
       }
       catch (Exception )
       {
         bitmapImage = new BitmapImage();
+      }
+      finally
+      {
+        webClient.Dispose();
       }
       // Frozen WPF objects can be read from any thread, and the image is set on thumbnail.Image
       // after an await.
