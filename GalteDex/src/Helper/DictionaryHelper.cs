@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace GalteDex.Helper
@@ -15,77 +14,73 @@ namespace GalteDex.Helper
             Dictionary<string, string> commandLineArgsAsDictionary = new Dictionary<string, string>();
             // Holds the value gathered so far while a quoted value is still open. Empty means no
             // value is being gathered.
-            string cliParameterValueIsSpanning = string.Empty;
-            string cliParameterKeyBak = string.Empty;
+            string spanningCliParameterValue = string.Empty;
+            string spanningCliParameterKey = string.Empty;
             foreach (string s in args)
             {
-                try
+                if (!string.IsNullOrEmpty(s))
                 {
-                    if (!string.IsNullOrEmpty(s))
+                    // Args without '=' are flags, unless a quoted value is open: then they are
+                    // added to it.
+                    if (!s.Contains("=") && string.IsNullOrEmpty(spanningCliParameterValue))
                     {
-                        // Args without '=' are flags, unless a quoted value is open: then they are
-                        // added to it.
-                        if (!s.Contains("=") && string.IsNullOrEmpty(cliParameterValueIsSpanning))
-                        {
-                            if (commandLineArgsAsDictionary.ContainsKey(s))
-                                commandLineArgsAsDictionary.Remove(s);
+                        if (commandLineArgsAsDictionary.ContainsKey(s))
+                            commandLineArgsAsDictionary.Remove(s);
 
-                            commandLineArgsAsDictionary.Add(s, null);
-                        }
-                        else
+                        commandLineArgsAsDictionary.Add(s, null);
+                    }
+                    else
+                    {
+                        if (string.IsNullOrEmpty(spanningCliParameterValue))
                         {
-                            if (string.IsNullOrEmpty(cliParameterValueIsSpanning))
+                            // Only the first '=' splits, so "a=b=c" gives key "a" and value
+                            // "b=c".
+                            string[] splittedCliArg = s.Split(new[] { '=' }, 2);
+                            string cliParameterKey = splittedCliArg[0];
+                            string cliParameterValue = splittedCliArg[1];
+                            // A value that opens with a quote but does not close it starts
+                            // spanning mode, for example a="x followed by y".
+                            if (cliParameterValue.StartsWith("\"") && !cliParameterValue.EndsWith("\""))
                             {
-                                // Only the first '=' splits, so "a=b=c" gives key "a" and value
-                                // "b=c".
-                                string[] splittedCliArg = s.Split(new[] { '=' }, 2);
-                                string cliParameterKey = splittedCliArg[0];
-                                string cliParameterValue = splittedCliArg[1];
-                                // A value that opens with a quote but does not close it starts
-                                // spanning mode, for example a="x followed by y".
-                                if (cliParameterValue.StartsWith("\"") && !cliParameterValue.EndsWith("\""))
-                                {
-                                    cliParameterValueIsSpanning = cliParameterValue;
-                                    // A key is lowercased only when its lowercase form is in the
-                                    // known list. Other keys keep their case.
-                                    if (possibleCommandLineArgKeys.Contains(cliParameterKey.ToLower()))
-                                        cliParameterKey = cliParameterKey.ToLower();
-                                    cliParameterKeyBak = cliParameterKey;
-                                    continue;
-                                }
-                                else
-                                {
-                                    cliParameterKey = cliParameterKey.Trim('"');
-                                    if (possibleCommandLineArgKeys.Contains(cliParameterKey.ToLower()))
-                                        cliParameterKey = cliParameterKey.ToLower();
-                                    cliParameterValue = cliParameterValue.Trim('"');
-                                    if (commandLineArgsAsDictionary.ContainsKey(cliParameterKey))
-                                        commandLineArgsAsDictionary.Remove(cliParameterKey);
-                                    commandLineArgsAsDictionary.Add(cliParameterKey, cliParameterValue);
-                                    continue;
-                                }
+                                spanningCliParameterValue = cliParameterValue;
+                                // A key is lowercased only when its lowercase form is in the
+                                // known list. Other keys keep their case.
+                                if (possibleCommandLineArgKeys.Contains(cliParameterKey.ToLower()))
+                                    cliParameterKey = cliParameterKey.ToLower();
+                                spanningCliParameterKey = cliParameterKey;
+                                continue;
                             }
                             else
                             {
-                                if (s.EndsWith("\""))
-                                {
-                                    // Example: "a=\"x", "y", "z\"" gives key a with value "x y z".
-                                    // If the closing quote never arrives, the key is dropped.
-                                    string cliParameterValueMergedSpanning = $"{cliParameterValueIsSpanning} {s}";
-                                    string cliParameterKeyFinal = cliParameterKeyBak.Trim('"');
-                                    if (commandLineArgsAsDictionary.ContainsKey(cliParameterKeyFinal))
-                                        commandLineArgsAsDictionary.Remove(cliParameterKeyFinal);
-                                    commandLineArgsAsDictionary.Add(cliParameterKeyFinal, cliParameterValueMergedSpanning.Trim('"'));
-                                    cliParameterKeyBak = string.Empty;
-                                    cliParameterValueIsSpanning = string.Empty;
-                                }
-                                else
-                                    cliParameterValueIsSpanning = $"{cliParameterValueIsSpanning} {s}";
+                                cliParameterKey = cliParameterKey.Trim('"');
+                                if (possibleCommandLineArgKeys.Contains(cliParameterKey.ToLower()))
+                                    cliParameterKey = cliParameterKey.ToLower();
+                                cliParameterValue = cliParameterValue.Trim('"');
+                                if (commandLineArgsAsDictionary.ContainsKey(cliParameterKey))
+                                    commandLineArgsAsDictionary.Remove(cliParameterKey);
+                                commandLineArgsAsDictionary.Add(cliParameterKey, cliParameterValue);
+                                continue;
                             }
+                        }
+                        else
+                        {
+                            if (s.EndsWith("\""))
+                            {
+                                // Example: "a=\"x", "y", "z\"" gives key a with value "x y z".
+                                // If the closing quote never arrives, the key is dropped.
+                                string cliParameterValueMergedSpanning = $"{spanningCliParameterValue} {s}";
+                                string cliParameterKeyFinal = spanningCliParameterKey.Trim('"');
+                                if (commandLineArgsAsDictionary.ContainsKey(cliParameterKeyFinal))
+                                    commandLineArgsAsDictionary.Remove(cliParameterKeyFinal);
+                                commandLineArgsAsDictionary.Add(cliParameterKeyFinal, cliParameterValueMergedSpanning.Trim('"'));
+                                spanningCliParameterKey = string.Empty;
+                                spanningCliParameterValue = string.Empty;
+                            }
+                            else
+                                spanningCliParameterValue = $"{spanningCliParameterValue} {s}";
                         }
                     }
                 }
-                catch (Exception) { throw; }
             }
             return commandLineArgsAsDictionary;
         }
