@@ -7,6 +7,6 @@ namespace GalteDex.Model
     /// </summary>
     public class Settings : BaseSettings
     {
-        public static Settings Load(string filePath) => Load<Settings>(filePath);
+        public static new Settings Load(string filePath) => Load<Settings>(filePath);
     }
 }
