@@ -1,5 +1,3 @@
-using System.Windows.Threading;
-
 namespace GalteDex2.Helper {
     public class SmoothSliderHelper {
         public delegate void SliderUpdateEvent(object sender, bool isBlocked);

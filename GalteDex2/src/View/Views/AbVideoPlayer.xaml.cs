@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using GalteDex2.Model;
 using GalteDex2.ViewModel.ViewModels;
-using Microsoft.Win32;
 using GalteDex2.Helper;
 
 namespace GalteDex2.View.Views
