@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace GalteDex2.Helper {
     /// <summary>
@@ -18,68 +16,63 @@ namespace GalteDex2.Helper {
             string valueMultiWordValue = string.Empty;
             string keyMultiWordValue = string.Empty;
             foreach (string arg in args) {
-                try {
-                    if (!string.IsNullOrEmpty(arg)) {
-                        if (!arg.Contains("=") && string.IsNullOrEmpty(valueMultiWordValue)) {
-                            if (argumentDictionary.ContainsKey(arg)) {
-                                argumentDictionary.Remove(arg);
-                            }
-                            argumentDictionary.Add(arg, null);
+                if (!string.IsNullOrEmpty(arg)) {
+                    if (!arg.Contains("=") && string.IsNullOrEmpty(valueMultiWordValue)) {
+                        if (argumentDictionary.ContainsKey(arg)) {
+                            argumentDictionary.Remove(arg);
                         }
-                        else {
-                            // An empty accumulator means no quoted value is open.
-                            if (string.IsNullOrEmpty(valueMultiWordValue)) {
-                                string[] parts = arg.Split(new[] { '=' }, 2);
-                                string key = parts[0];
-                                // The argument contains '=', so parts[1] always exists.
-                                string value = parts[1];
+                        argumentDictionary.Add(arg, null);
+                    }
+                    else {
+                        // An empty accumulator means no quoted value is open.
+                        if (string.IsNullOrEmpty(valueMultiWordValue)) {
+                            string[] parts = arg.Split(new[] { '=' }, 2);
+                            string key = parts[0];
+                            // The argument contains '=', so parts[1] always exists.
+                            string value = parts[1];
 
-                                // An opening quote without a closing one starts a multi-word
-                                // value. The key is held until an argument ending in a quote
-                                // closes it.
-                                if (value.StartsWith("\"") && !value.EndsWith("\"")) {
-                                    valueMultiWordValue = value;
-                                    if (possibleCommandLineArgKeys.Contains(key.ToLower()))
-                                        key = key.ToLower();
-                                    keyMultiWordValue = key;
-                                    continue;
-                                }
-
-                                key = key.Trim('\"');
-
+                            // An opening quote without a closing one starts a multi-word
+                            // value. The key is held until an argument ending in a quote
+                            // closes it.
+                            if (value.StartsWith("\"") && !value.EndsWith("\"")) {
+                                valueMultiWordValue = value;
                                 if (possibleCommandLineArgKeys.Contains(key.ToLower()))
                                     key = key.ToLower();
-                                value = value.Trim('\"');
-
-                                if (argumentDictionary.ContainsKey(key)) {
-                                    argumentDictionary.Remove(key);
-                                }
-                                argumentDictionary.Add(key, value);
+                                keyMultiWordValue = key;
+                                continue;
                             }
-                            else if (arg.EndsWith("\"")) {
-                                // Pieces are joined with single spaces. For example, "name=\"a"
-                                // followed by "b\"" yields name = a b.
-                                string value = string.Format("{0} {1}", valueMultiWordValue, arg);
-                                string key = keyMultiWordValue.Trim('\"');
 
-                                if (argumentDictionary.ContainsKey(key)) {
-                                    argumentDictionary.Remove(key);
-                                }
-                                argumentDictionary.Add(key, value.Trim('\"'));
+                            key = key.Trim('\"');
 
-                                keyMultiWordValue = string.Empty;
-                                valueMultiWordValue = string.Empty;
+                            if (possibleCommandLineArgKeys.Contains(key.ToLower()))
+                                key = key.ToLower();
+                            value = value.Trim('\"');
+
+                            if (argumentDictionary.ContainsKey(key)) {
+                                argumentDictionary.Remove(key);
                             }
-                            else {
-                                // If the arguments end while a value is still open, that key is
-                                // never added.
-                                valueMultiWordValue = string.Format("{0} {1}", valueMultiWordValue, arg);
+                            argumentDictionary.Add(key, value);
+                        }
+                        else if (arg.EndsWith("\"")) {
+                            // Pieces are joined with single spaces. For example, "name=\"a"
+                            // followed by "b\"" yields name = a b.
+                            string value = string.Format("{0} {1}", valueMultiWordValue, arg);
+                            string key = keyMultiWordValue.Trim('\"');
+
+                            if (argumentDictionary.ContainsKey(key)) {
+                                argumentDictionary.Remove(key);
                             }
+                            argumentDictionary.Add(key, value.Trim('\"'));
+
+                            keyMultiWordValue = string.Empty;
+                            valueMultiWordValue = string.Empty;
+                        }
+                        else {
+                            // If the arguments end while a value is still open, that key is
+                            // never added.
+                            valueMultiWordValue = string.Format("{0} {1}", valueMultiWordValue, arg);
                         }
                     }
-                }
-                catch (Exception) {
-                    throw;
                 }
             }
             return argumentDictionary;
