@@ -27,8 +27,8 @@ namespace GalteDex2.AsyncWorker {
             worker.WorkerReportsProgress = false;
             worker.WorkerSupportsCancellation = false;
 
-            worker.DoWork += new DoWorkEventHandler(ScanLibraryOperation);
-            worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(WorkerCompleted);
+            worker.DoWork += ScanLibraryOperation;
+            worker.RunWorkerCompleted += WorkerCompleted;
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace GalteDex2.Helper {
             isSynching = true;
 
             bgworker = new CollectMediaItemsBackgroundworker(_libraryDirectories, CytaLin.Logging.Log.Instance) {
-                ScanFinished = (new CollectMediaItemsBackgroundworker.ScanFinishedEvent(ItemsLoaded))
+                ScanFinished = ItemsLoaded
             };
             bgworker.Execute();
         }
