@@ -17,7 +17,7 @@ namespace GalteDex2.Helper {
         /// Builds a new player from the LibVlc folder and fixed options. Nothing is read from
         /// oldVM.
         /// </summary>
-        public VlcPlayer getBackupVlcPlayer(MediaViewModel oldVM) {
+        public VlcPlayer GetBackupVlcPlayer(MediaViewModel oldVM) {
             VlcPlayer backup = new VlcPlayer();
             backup.Initialize("LibVlc", new string[] { "-I", "--dummy-quit", "--ignore-config",
                                 "--no-video-title", "--no-sub-autodetect-file" });
@@ -31,7 +31,7 @@ namespace GalteDex2.Helper {
         /// Prefers the path of the playing item. Otherwise LibraryPaths must hold at least one
         /// entry.
         /// </summary>
-        public string getBackupLibraryPath(MediaViewModel oldVM) {
+        public string GetBackupLibraryPath(MediaViewModel oldVM) {
             if (oldVM.PlayingMediaItem != null) {
                 return oldVM.PlayingMediaItem.Path;
             }
