@@ -1,5 +1,4 @@
 using AlbeLix.Helper;
-using PrideTia.Model.Api;
 using PrideTia.Model.DataTransferObjects;
 using System;
 using System.Collections.Generic;

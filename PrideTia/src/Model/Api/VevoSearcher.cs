@@ -1,9 +1,7 @@
 using PrideTia.Model.Api.Vevo;
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Web;
 using PrideTia.Model.DataTransferObjects;
 
 namespace PrideTia.Model.Api

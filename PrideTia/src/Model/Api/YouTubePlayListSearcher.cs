@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Xaml.Schema;
 
 namespace PrideTia.Model.Api
 {

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using PrideTia.Model;
-using PrideTia.Model.Api;
 using PrideTia.Model.DataTransferObjects;
 
 namespace PrideTia.ViewModel.ViewModels

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using AlbeLix.Collections;
-using PrideTia.ViewModel.ValueObjects;
 using PrideTia.Model.Api;
 
 namespace PrideTia.ViewModel.ViewModels
