@@ -80,13 +80,13 @@ namespace Tests.PrideTia
             var shallow = new Result { Extractor = YouTubeDlWrapper.ExtractorYouTube, WebpageUrl = VideoSiteFixture.WatchUrl("Alpha Band - Rainy Video") };
             var parse = new ParseModel { Result = shallow };
 
-            for (int i = 0; i < 300 && (parse.Result.IsShallow || parse.IsPasring); i++)
+            for (int i = 0; i < 300 && (parse.Result.IsShallow || parse.IsParsing); i++)
             {
                 Thread.Sleep(100);
             }
 
             Assert.False(parse.Result.IsShallow);
-            Assert.False(parse.IsPasring);
+            Assert.False(parse.IsParsing);
             Assert.NotEmpty(parse.Result.Formats);
         }
     }

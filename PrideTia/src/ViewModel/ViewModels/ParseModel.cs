@@ -9,7 +9,7 @@ namespace PrideTia.ViewModel.ViewModels
 {
     public class ParseModel : INotifyPropertyChanged
     {
-        private bool _isPasring;
+        private bool _isParsing;
         private Result _result;
         private readonly YouTubeDlWrapper _youTubeDlWrapper = new YouTubeDlWrapper();
 
@@ -22,7 +22,7 @@ namespace PrideTia.ViewModel.ViewModels
         /// with the full one from the downloader, but only when its extractor name matches one of
         /// the supported hosts.
         /// </summary>
-        private void FobarParse()
+        private void ParseFullResult()
         {
             if (Result == null || string.IsNullOrWhiteSpace(Result.WebpageUrl))
             {
@@ -36,7 +36,7 @@ namespace PrideTia.ViewModel.ViewModels
 
             try
             {
-                IsPasring = true;
+                IsParsing = true;
                 _youTubeDlWrapper.Stop();
                 // Assigning Result re-enters its setter, so a result that is still shallow starts
                 // another parse. On any exception Result keeps its old value.
@@ -47,22 +47,22 @@ namespace PrideTia.ViewModel.ViewModels
             }
             finally
             {
-                IsPasring = false;
+                IsParsing = false;
             }
         }
 
-        public bool IsPasring
+        public bool IsParsing
         {
-            get { return _isPasring; }
+            get { return _isParsing; }
             set
             {
-                if (value.Equals(_isPasring))
+                if (value.Equals(_isParsing))
                 {
                     return;
                 }
 
-                _isPasring = value;
-                OnPropertyChanged("IsPasring");
+                _isParsing = value;
+                OnPropertyChanged("IsParsing");
             }
         }
 
@@ -82,7 +82,7 @@ namespace PrideTia.ViewModel.ViewModels
                 {
                     // Fire and forget: each shallow assignment starts its own parse, and nothing
                     // waits for it.
-                    Task.Factory.StartNew(FobarParse);
+                    Task.Factory.StartNew(ParseFullResult);
                 }
             }
         }
