@@ -36,16 +36,16 @@ namespace PrideTia.ViewModel.ViewModels
         /// </summary>
         private async Task<ResultsValueObject> GetResultsFromStreamingHostSearcher(IStreamingHostSearcher streamingHostSearcher)
         {
-            var tmp = new ResultsValueObject()
+            var hostResults = new ResultsValueObject()
             {
                 Hoster = streamingHostSearcher
             };
 
             try
             {
-                foreach (var x in await streamingHostSearcher.Search(SearchString, 20))
+                foreach (var result in await streamingHostSearcher.Search(SearchString, 20))
                 {
-                    tmp.Results.Add(x);
+                    hostResults.Results.Add(result);
                 }
 
             }
@@ -53,7 +53,7 @@ namespace PrideTia.ViewModel.ViewModels
             {
             }
 
-            return tmp;
+            return hostResults;
         }
 
         public async Task StartSongSearch()
