@@ -180,8 +180,7 @@ namespace PrideTia.Model.Api
             {
                 if (url.Contains(video_url))
                 {
-                    // url is already non-null here, so this only tests that "&index=" is absent.
-                    if (!(url?.Contains("&index=") ?? true))
+                    if (!url.Contains("&index="))
                     {
                         var result = SearchPlayList(url);
                         // Blocks on a full network fetch of the playlist, so this check can take

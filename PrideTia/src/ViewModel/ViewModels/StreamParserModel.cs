@@ -16,9 +16,9 @@ namespace PrideTia.ViewModel.ViewModels
             _supportedHosts = new ThreadSafeObservableCollection<IStreamingHostSearcher>();
             // Listed before AnySupportedUrlSearcher so it gets the first chance to claim a direct link.
             // StartSongSearch takes the first match and flags its items as playlist items.
-            _supportedHosts.Add(new YouTubePlayListSearcher() {});
-            _supportedHosts.Add(new AnySupportedUrlSearcher() {});
-            _supportedHosts.Add(new VevoSearcher() {});
+            _supportedHosts.Add(new YouTubePlayListSearcher());
+            _supportedHosts.Add(new AnySupportedUrlSearcher());
+            _supportedHosts.Add(new VevoSearcher());
         }
 
         private ThreadSafeObservableCollection<IStreamingHostSearcher> _supportedHosts;
