@@ -1,9 +1,5 @@
 using System;
-using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
-using System.Windows;
-using System.Windows.Forms;
-using System.Windows.Threading;
 using DradeRia;
 using DradeRia.Interfaces;
 using MinoDor.Model;
