@@ -34,7 +34,7 @@ namespace MinoDor
         #region Constants
         public static readonly string SilentParameter = "-silent";
         public static readonly string MinimizedParameter = "-minimized";
-        public static readonly string UnininstallParameter = "-uninstall";
+        public static readonly string UninstallParameter = "-uninstall";
 
         private SplashScreen _splashScreen;
         #endregion
@@ -335,7 +335,7 @@ namespace MinoDor
             UninstallMode = Environment.GetCommandLineArgs().Any(
                 delegate (string arg)
                 {
-                    if (Equals(arg, UnininstallParameter))
+                    if (Equals(arg, UninstallParameter))
                         return true;
                     return false;
                 }
@@ -504,8 +504,7 @@ namespace MinoDor
 
         protected virtual System.Collections.Generic.Dictionary<ApiEventHandler, IGarmeToEventHandler> GetGarmeToEventHandlers()
         {
-            var eventHandlers = GarmeToDefault.GetDefaultGarmeToEventHandlers();
-            return eventHandlers;
+            return GarmeToDefault.GetDefaultGarmeToEventHandlers();
         }
 
         /// <summary>
