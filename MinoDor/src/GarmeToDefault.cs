@@ -26,12 +26,11 @@ namespace MinoDor
         public static GarmeToCall GetDefaultGarmeToCall(AppInformation appInformation, SerializableDictionary<string, DateTime> installationDates, string userId, string userEmail, string selectedLanguage, Dictionary<string, float> supportedLanguages, ICytaLin logger = null, bool disableUpdateCheck = false)
         {
             var config = DefaultRequestSettings(appInformation, installationDates, userId, userEmail, selectedLanguage, supportedLanguages);
-            var autoUpdateCall = new GarmeToCall(logger, disableUpdateCheck)
+            return new GarmeToCall(logger, disableUpdateCheck)
             {
                 Settings = config,
                 ResponseExecution = new GarmeToResponseExecution(GetDefaultGarmeToEventHandlers())
             };
-            return autoUpdateCall;
         }
 
         /// <summary>
@@ -41,7 +40,7 @@ namespace MinoDor
         /// </summary>
         public static Dictionary<ApiEventHandler, IGarmeToEventHandler> GetDefaultGarmeToEventHandlers()
         {
-            var eventHandlers = new Dictionary<ApiEventHandler, IGarmeToEventHandler>()
+            return new Dictionary<ApiEventHandler, IGarmeToEventHandler>()
             {
                 { ApiEventHandler.AutoUpdate, new DefaultDownloadUpdateHandler() },
                 { ApiEventHandler.ManualUpdate, new DefaultDownloadUpdateManuallyHandler() },
@@ -55,7 +54,6 @@ namespace MinoDor
                 { ApiEventHandler.TextMessage, new DefaultTextMessageHandler() },
                 { ApiEventHandler.SkippedUpdateDetected, new DefaultDebugInfoHandler() }
             };
-            return eventHandlers;
         }
 
         public static GarmeToRequestSettings DefaultRequestSettings(AppInformation appInformation, SerializableDictionary<string, DateTime> installationDates, string userId, string userEmail, string selectedLanguage, Dictionary<string, float> supportedLanguages, bool sendAnalyticsWithoutTimeRestrictions = false)
