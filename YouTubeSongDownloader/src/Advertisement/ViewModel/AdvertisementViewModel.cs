@@ -1,7 +1,6 @@
 using AbApi.Model.Api;
 using AlbeLix.Models;
 using AbCommons.Helper;
-using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;

@@ -5,7 +5,6 @@ namespace YouTubeSongDownloader.View.Controls {
     using System.Windows;
     using System.Windows.Controls;
     using AbCommons.Helper;
-    using YouTubeSongDownloader.Model;
     using YouTubeSongDownloader.ViewModel.ValueObjects;
     using YouTubeSongDownloader.ViewModel.ViewModels;
 

@@ -1,10 +1,7 @@
 using System.Windows;
-using System.Windows.Controls;
 using Artefact.Animation;
 using AbCommons.Helper;
 using YouTubeSongDownloader.ViewModel.ViewModels;
-using Brushes = System.Windows.Media.Brushes;
-using MessageBox = System.Windows.MessageBox;
 using UserControl = System.Windows.Controls.UserControl;
 
 namespace YouTubeSongDownloader.View.Controls

@@ -1,11 +1,9 @@
 using System.ComponentModel;
 using System.Windows;
-using System.Windows.Controls;
 using Artefact.Animation;
 using AbGui.Util;
 using JetBrains.Annotations;
 using YouTubeSongDownloader.ViewModel.ValueObjects;
-using YouTubeSongDownloader.ViewModel.ViewModels;
 
 namespace YouTubeSongDownloader.View.Controls
 {

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows.Input;
 using AlbeLix.Helper;
-using YouTubeSongDownloader.ViewModel.ValueObjects;
 using static YouTubeSongDownloader.ViewModel.ViewModels.MainViewModel;
 
 namespace YouTubeSongDownloader.ViewModel.Commands

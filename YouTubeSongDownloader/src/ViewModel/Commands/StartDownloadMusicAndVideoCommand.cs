@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using AbCommons.Helper;
 using YouTubeSongDownloader.ViewModel.ValueObjects;
-using YouTubeSongDownloader.ViewModel.ViewModels;
 using static YouTubeSongDownloader.ViewModel.ViewModels.MainViewModel;
 
 namespace YouTubeSongDownloader.ViewModel.Commands

@@ -22,7 +22,6 @@ using AbNormalize.ViewModel.Vo;
 using PrideTia.Model;
 using PrideTia.Model.DataTransferObjects;
 using KKCore.Model.Api;
-using YouTubeSongDownloader.Model;
 using YouTubeSongDownloader.Model.Ffmpeg;
 using YouTubeSongDownloader.ViewModel.ValueObjects;
 using ZetaLongPaths;

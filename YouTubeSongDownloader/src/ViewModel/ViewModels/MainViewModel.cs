@@ -1,12 +1,10 @@
 using PrideTia.ViewModel.ViewModels;
 using KKCore.Model.Api;
-using YouTubeSongDownloader.Model;
 using KKCore.ViewModel;
 using YouTubeSongDownloader.ViewModel.ValueObjects;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
-using System.Windows.Controls;
 
 namespace YouTubeSongDownloader.ViewModel.ViewModels
 {
