@@ -30,7 +30,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
 {
   public class DownloadModel : INotifyPropertyChanged
   {
-    private const string Settings = "DownloadList.xml";
+    private const string DownloadListFileName = "DownloadList.xml";
     private const string StatusPreParse = "YouTubeSongDownloader.Download.Status.Pre.Parse";
     private const string StatusPostCopy = "YouTubeSongDownloader.Download.Status.Post.CopyFile";
     private const string ContainerFormatM3U8 = ".m3u8";
@@ -38,22 +38,20 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
     private const string ThumbnailFolder = "Thumbnail Cache";
     private const string DownloadCacheFolderName = "Download Cache";
 
-    // ReSharper disable once InconsistentNaming
-    private const string DownloadState = "DownloadState.xml";
+    private const string DownloadStateFileName = "DownloadState.xml";
     
-    private AbDownloader.Core.DownloadManager _downloadManager;
+    private DownloadManager _downloadManager;
     private ObservableCollection<DownloadItemValueObject> _downloads;
     private ObservableCollection<SongValueObject> _downloadList;
 
-    // ReSharper disable once InconsistentNaming
-    private static string _storagePath => ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(MainViewModel.Instance.AppInformation), Settings);
+    private static string DownloadListPath => ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(MainViewModel.Instance.AppInformation), DownloadListFileName);
     /// <summary>
     /// Cache folders live under the application's storage path; DownloadCacheFolder receives all
     /// raw downloads and FFmpeg outputs before they are copied out.
     /// </summary>
     internal static string DownloadCacheFolder => ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(MainViewModel.Instance.AppInformation), DownloadCacheFolderName);
     internal static string ThumbnailPath => ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(MainViewModel.Instance.AppInformation), ThumbnailFolder);
-    private static string DownloadListPath => ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(MainViewModel.Instance.AppInformation), DownloadState);
+    private static string DownloadStatePath => ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(MainViewModel.Instance.AppInformation), DownloadStateFileName);
     
     public DownloadModel()
     {
@@ -593,9 +591,9 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
     /// </summary>
     private void ItemOnStopped(IDownloadItem sender, EventArgs eventArgs)
     {
-      if (sender.State.State != AbDownloader.Core.DownloadState.Finished)
+      if (sender.State.State != DownloadState.Finished)
       {
-        if (sender.State.State == AbDownloader.Core.DownloadState.Error)
+        if (sender.State.State == DownloadState.Error)
         {
           MainViewModel.Instance?.ErrorModel?.AddError(new ErrorValueObject(ErrorValuePriority.Medium,
             ErrorValueReason.UpdateYoutubeDl));
@@ -779,12 +777,12 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
     private void FetchDownloadModel()
     {
       StreamReader writer = null;
-      if (!ZlpIOHelper.FileExists(_storagePath)) return;
+      if (!ZlpIOHelper.FileExists(DownloadListPath)) return;
       try
       {
         writer = new StreamReader(
           new FileStream(
-            ZlpIOHelper.CreateFileHandle(_storagePath, ZetaLongPaths.Native.CreationDisposition.OpenExisting,
+            ZlpIOHelper.CreateFileHandle(DownloadListPath, ZetaLongPaths.Native.CreationDisposition.OpenExisting,
               ZetaLongPaths.Native.FileAccess.GenericRead, ZetaLongPaths.Native.FileShare.Read),
             System.IO.FileAccess.Read), false);
         XmlSerializer serializer =
@@ -812,9 +810,9 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
       }
 
       // Without a saved state file, an empty manager is started at once.
-      if (!File.Exists(DownloadListPath))
+      if (!File.Exists(DownloadStatePath))
       {
-        _downloadManager = new AbDownloader.Core.DownloadManager();
+        _downloadManager = new DownloadManager();
         
         Initialised();
 
@@ -865,13 +863,13 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
         }
 
         // Every path through this method ends with a new, empty manager that is then started.
-        _downloadManager = new AbDownloader.Core.DownloadManager();
+        _downloadManager = new DownloadManager();
 
         Initialised();
       }
       catch (Exception e)
       {
-        _downloadManager = new AbDownloader.Core.DownloadManager();
+        _downloadManager = new DownloadManager();
         Initialised();
       }
     }
@@ -908,7 +906,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
     {
       try
       {
-        using (StreamWriter writer = new StreamWriter(_storagePath, false))
+        using (StreamWriter writer = new StreamWriter(DownloadListPath, false))
         {
           new XmlSerializer(Downloads.GetType()).Serialize(writer, Downloads);
         }
@@ -932,7 +930,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
         List<IDownloadItem> itemsToRemove = new List<IDownloadItem>();
         foreach (IDownloadItem downloadItem in _downloadManager.DownloadItems)
         {
-          if (downloadItem.State.State == AbDownloader.Core.DownloadState.Finished)
+          if (downloadItem.State.State == DownloadState.Finished)
           {
             itemsToRemove.Add(downloadItem);
           }
@@ -944,7 +942,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
           _downloadManager.DownloadItems.Remove(downloadItem);
         }
 
-        DownloadStateSerializer.Serialize(_downloadManager, DownloadListPath);
+        DownloadStateSerializer.Serialize(_downloadManager, DownloadStatePath);
       }
       catch (Exception)
       {
