@@ -196,10 +196,6 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
           throw;
         }
       }
-      catch (Exception e)
-      {
-        throw;
-      }
     }
 
     private FfmpegWrapper CreateFfmpegWrapper()
@@ -280,10 +276,8 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
     /// </summary>
     private bool VideoHasToBeConverted(DownloadItemValueObject item, string videoFileFullPath)
     {
-      var videoFormat = GetVideoFromDownloadItemValueObject(item);
-      Format withVideoTrack = videoFormat.Item2;
-      bool sameResolution = $".{item?.PostProcessValueObject?.VideoFormat?.FileExtension?.ToUpperInvariant()}" == ZlpPathHelper.GetExtension(videoFileFullPath)?.ToUpperInvariant();
-      return !sameResolution;
+      bool sameFormat = $".{item?.PostProcessValueObject?.VideoFormat?.FileExtension?.ToUpperInvariant()}" == ZlpPathHelper.GetExtension(videoFileFullPath)?.ToUpperInvariant();
+      return !sameFormat;
     }
     
     private string ConvertAudio(DownloadItemValueObject item, string audioLocation)
@@ -386,7 +380,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
       }
       else
       {
-        metaInformation.AudioBitrate = new int?();
+        metaInformation.AudioBitrate = null;
       }
       metaInformation.AudioCodec = param.AudioCodec;
       metaInformation.FrameRate = param.FramesPerSeconds;
@@ -399,7 +393,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
       }
       else
       {
-        metaInformation.VideoBitrate = new int?();
+        metaInformation.VideoBitrate = null;
       }
       metaInformation.VideoCodec = param.VideoCodec;
       metaInformation.VideoFormat = param.ContainerFormat;
@@ -441,7 +435,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
       FfmpegWrapper wrapper = CreateFfmpegWrapper();
       Tuple<IDownloadItem, Format, SpecificPostProcessValueObject> videoObj = GetVideoFromDownloadItemValueObject(item);
       string videoLocation = videoObj.Item1.DownloadData.FileDestination;
-      string format = PrideTia.Model.YouTubeDlWrapper.GetAudioExtension(videoObj.Item2);
+      string format = YouTubeDlWrapper.GetAudioExtension(videoObj.Item2);
 
       string fileName = GenerateFileName(ZlpPathHelper.GetDirectoryPathNameFromFilePath(videoLocation),
         ZlpPathHelper.GetFileNameWithoutExtension(videoLocation), $".{format}");
@@ -451,7 +445,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
         fileName = wrapper.ExtractAudioFromVideo(videoLocation, fileName,
           Convert(videoObj.Item2).AudioFormatType);
       }
-      catch (global::YouTubeSongDownloader.Model.Ffmpeg.FfmpegWrapperException ex)
+      catch (FfmpegWrapperException ex)
       {
         MainViewModel.Instance.ErrorModel.AddError(new ErrorValueObject(ErrorValuePriority.Low,
           ErrorValueReason.CouldNotExtractAudio));
@@ -491,9 +485,9 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
       DownloadItemValueObject item, string fileDestination)
     {
       string toLocation = item.PostProcessValueObject.AudioTargetLocation;
-      foreach (YouTubeSongDownloader.Model.Ffmpeg.CodecInfo.VideoFormatType videoFormatType in Enum.GetValues(typeof(YouTubeSongDownloader.Model.Ffmpeg.CodecInfo.VideoFormatType)))
+      foreach (CodecInfo.VideoFormatType videoFormatType in Enum.GetValues(typeof(CodecInfo.VideoFormatType)))
       {
-        if (videoFormatType != YouTubeSongDownloader.Model.Ffmpeg.CodecInfo.VideoFormatType.Unknown && (int) videoFormatType != 0 &&
+        if (videoFormatType != CodecInfo.VideoFormatType.Unknown && (int) videoFormatType != 0 &&
             fileDestination.EndsWith(VideoFormatValueObject.GetFileExtension(videoFormatType)))
         {
           toLocation = item.PostProcessValueObject.VideoTargetLocation;
@@ -598,7 +592,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
           MainViewModel.Instance?.ErrorModel?.AddError(new ErrorValueObject(ErrorValuePriority.Medium,
             ErrorValueReason.UpdateYoutubeDl));
           Log.Instance.Error("Error while Downloading: " + sender.State.LastError.ToString() + " url: " + sender.DownloadData.DownloadLocation?.ToString());
-          PrideTia.Model.YouTubeDlWrapper.RemoveCache();
+          YouTubeDlWrapper.RemoveCache();
         }
         return;
       }
@@ -718,7 +712,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
       YouTubeDlWrapper wrapper = new YouTubeDlWrapper();
       try
       {
-        PrideTia.Model.YouTubeDlWrapper.FormatFilterOptions options = new YouTubeDlWrapper.FormatFilterOptions();
+        YouTubeDlWrapper.FormatFilterOptions options = new YouTubeDlWrapper.FormatFilterOptions();
         options.PreferredAudioFormat = item.PostProcessValueObject.AudioFormat.FileExtension;
         options.PreferredVideoFormat = item.PostProcessValueObject.VideoFormat.FileExtension;
         options.PreferredHeight = item.PostProcessValueObject.Resolution.Height;
