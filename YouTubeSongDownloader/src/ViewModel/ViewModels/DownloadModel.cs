@@ -496,23 +496,23 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
       }
 
       string toLocationString = ZlpPathHelper.Combine(toLocation, ZlpPathHelper.GetFileNameFromFilePath(fileDestination));
-      bool flag = true;
+      bool copied = true;
       try
       {
         PathUtil.CopyFileTo(fileDestination, toLocationString, item.PostProcessValueObject.OverrideExisting);
       }
       catch (Exception ex)
       {
-        flag = false;
+        copied = false;
       }
-      if(flag) item.FinalFiles.Add(toLocationString);
+      if(copied) item.FinalFiles.Add(toLocationString);
 
-      if (!flag)
+      if (!copied)
       {
         MainViewModel.Instance.ErrorModel.AddError(new ErrorValueObject(ErrorValuePriority.Medium, ErrorValueReason.FileAuthorizationIssueDownloadCache));
       }
         
-      return flag;
+      return copied;
     }
 
     /// <summary>
@@ -651,7 +651,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
       int bestVideoFormat = postProcess.SpecificFormatIndex == -1
         ? result.BestVideoFormat
         : postProcess.SpecificFormatIndex;
-      bool flag = false;
+      bool videoAdded = false;
       if(postProcess.TargetMedia == PostProcessValueObject.Target.Video ||
               postProcess.TargetMedia == PostProcessValueObject.Target.MusicAndVideo )
       {
@@ -670,7 +670,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
         if (bestVideoFormat != -1)
         {
           returnValue.Add(result.Formats[bestVideoFormat]);
-          flag = true;
+          videoAdded = true;
         }
         else
         {
@@ -688,7 +688,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
         {
           // The smallest-video-with-audio fallback is only taken when no video format was added,
           // so at most one video track ends up in the list.
-          if (!flag)
+          if (!videoAdded)
           {
             if (result.BestAudioFormatWithSmallestVideo != -1)
               returnValue.Add(result.Formats[result.BestAudioFormatWithSmallestVideo]);
@@ -704,7 +704,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
 
     /// <summary>
     /// The preferred extensions and height from the post-process options are passed to youtube-dl,
-    /// and parsing runs off the UI thread. On any failure songValue.Result is left unchanged, so
+    /// and parsing runs off the UI thread. On any failure the song's Result is left unchanged, so
     /// GetBestFormat works on the shallow result.
     /// </summary>
     private static async Task ParseResult(DownloadItemValueObject item)
@@ -717,8 +717,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
         options.PreferredVideoFormat = item.PostProcessValueObject.VideoFormat.FileExtension;
         options.PreferredHeight = item.PostProcessValueObject.Resolution.Height;
 
-        SongValueObject songValue = item.SongValueObject;
-        songValue.Result = await Task.Factory.StartNew(() => wrapper.GetResultsForUrl(item.SongValueObject.Result.WebpageUrl, options));
+        item.SongValueObject.Result = await Task.Factory.StartNew(() => wrapper.GetResultsForUrl(item.SongValueObject.Result.WebpageUrl, options));
       }
       catch (YoutubeDlException ex)
       {
@@ -770,21 +769,21 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
     /// </summary>
     private void FetchDownloadModel()
     {
-      StreamReader writer = null;
+      StreamReader reader = null;
       if (!ZlpIOHelper.FileExists(DownloadListPath)) return;
       try
       {
-        writer = new StreamReader(
+        reader = new StreamReader(
           new FileStream(
             ZlpIOHelper.CreateFileHandle(DownloadListPath, ZetaLongPaths.Native.CreationDisposition.OpenExisting,
               ZetaLongPaths.Native.FileAccess.GenericRead, ZetaLongPaths.Native.FileShare.Read),
             System.IO.FileAccess.Read), false);
         XmlSerializer serializer =
           new XmlSerializer(Downloads.GetType());
-        foreach (DownloadItemValueObject elements in
-            (ObservableCollection<DownloadItemValueObject>) serializer.Deserialize(writer)){
-              if(elements.ProcessStep != DownloadItemValueObject.Step.PostProcessing)
-                Downloads.Add(elements);
+        foreach (DownloadItemValueObject download in
+            (ObservableCollection<DownloadItemValueObject>) serializer.Deserialize(reader)){
+              if(download.ProcessStep != DownloadItemValueObject.Step.PostProcessing)
+                Downloads.Add(download);
             }
       }
       catch (Exception)
@@ -792,7 +791,7 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
       }
       finally
       {
-        writer?.Dispose();
+        reader?.Dispose();
       }
     }
     
@@ -958,9 +957,9 @@ namespace YouTubeSongDownloader.ViewModel.ViewModels
       try
       {
         string localUrl = thumbnail.Id.ToString() + thumbnail.OriginUrl.Substring(thumbnail.OriginUrl.LastIndexOf('.'));
-        Uri uri1 = new Uri(InternetHelper.PointAtStandIn(thumbnail.OriginUrl));
+        Uri originUri = new Uri(InternetHelper.PointAtStandIn(thumbnail.OriginUrl));
         string localUri = ZlpPathHelper.Combine(XmlModelStorer.GetStoragePath(MainViewModel.Instance.AppInformation), ThumbnailFolder, localUrl);
-        await webClient.DownloadFileTaskAsync(uri1, localUri);
+        await webClient.DownloadFileTaskAsync(originUri, localUri);
         bitmapImage = new BitmapImage(new Uri(localUri));
       }
       catch (Exception )
