@@ -70,9 +70,9 @@ namespace YouTubeSongDownloader
         {
             try
             {
-                var mediaolayerPath = Assembly.GetEntryAssembly().Location ??
-                                      @"C:\ProgramData\Obrotia\YouTubeSongDownloader\Program\YouTubeSongDownloader.exe";
-                var programFolder = new FileInfo(mediaolayerPath).DirectoryName;
+                var programPath = Assembly.GetEntryAssembly().Location ??
+                                  @"C:\ProgramData\Obrotia\YouTubeSongDownloader\Program\YouTubeSongDownloader.exe";
+                var programFolder = new FileInfo(programPath).DirectoryName;
 
                 // Adds a separator before the file name, so "C:\App" becomes
                 // "C:\App\GalteDex2.exe".
@@ -83,7 +83,7 @@ namespace YouTubeSongDownloader
                 programFolder += "GalteDex2.exe";
                 // The program's own executable and the media player are checked and allowed as one
                 // list.
-                var paths = new List<string> { mediaolayerPath, programFolder };
+                var paths = new List<string> { programPath, programFolder };
 
                 if (!FolderAccess.IsAllowedToAccessControlledFolder(paths))
                 {
