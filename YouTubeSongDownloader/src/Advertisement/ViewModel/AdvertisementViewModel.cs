@@ -23,15 +23,12 @@ namespace YouTubeSongDownloader.Advertisement.ViewModel
             Task.Factory.StartNew(async () =>
             {
                 List<AbApi.Model.DataTransferObjects.Responses.Advertisement> adverts = await AdvertisementApi.GetAdvertisements(appInformation, cultureInfo, width, height, query);
-                List<AbApi.Model.DataTransferObjects.Responses.Advertisement> adverts_ = adverts;
                 // PropertyChanged handlers may touch Windows Forms controls, so the setter and its
                 // event run on the GUI thread.
                 ViewHelper.ExecuteOnGuiThread(() =>
                 {
-                    Advertisements = adverts_;
+                    Advertisements = adverts;
                 });
-
-                return;
             });
         }
         
