@@ -61,14 +61,14 @@ namespace YouTubeSongDownloader.ViewModel.Commands
                 postProcessOptions.TargetMedia == Target.MusicAndVideo)
             {
                 MainViewModel.Instance.DownloadModel.StartDownloadProcess(song,
-                    postProcessOptionsMusic as PostProcessValueObject);
+                    postProcessOptionsMusic);
             }
 
             if (postProcessOptions.TargetMedia == Target.Video ||
                 postProcessOptions.TargetMedia == Target.MusicAndVideo)
             {
                 MainViewModel.Instance.DownloadModel.StartDownloadProcess(song,
-                    postProcessOptionsVideo as PostProcessValueObject);
+                    postProcessOptionsVideo);
             }
         }
 

@@ -42,14 +42,14 @@ namespace YouTubeSongDownloader.ViewModel.Commands
                     target == PostProcessValueObject.Target.MusicAndVideo)
                 {
                     MainViewModel.Instance.DownloadModel.StartDownloadProcess(songValueObject,
-                        postProcessOptionsMusic as PostProcessValueObject);
+                        postProcessOptionsMusic);
                 }
 
                 if (target == PostProcessValueObject.Target.Video ||
                     target == PostProcessValueObject.Target.MusicAndVideo)
                 {
                     MainViewModel.Instance.DownloadModel.StartDownloadProcess(songValueObject,
-                        postProcessOptionsVideo as PostProcessValueObject);
+                        postProcessOptionsVideo);
                 }
             }
         }

@@ -28,11 +28,11 @@ namespace YouTubeSongDownloader.ViewModel.Commands
 
             var postProcessOptionsMusic = Instance.Settings.GenerateDefaultPostProcessOptions();
             postProcessOptionsMusic.TargetMedia = PostProcessValueObject.Target.Music;
-            Instance.DownloadModel.StartDownloadProcess(song, postProcessOptionsMusic as PostProcessValueObject);
+            Instance.DownloadModel.StartDownloadProcess(song, postProcessOptionsMusic);
 
             var postProcessOptionsVideo = Instance.Settings.GenerateDefaultPostProcessOptions();
             postProcessOptionsVideo.TargetMedia = PostProcessValueObject.Target.Video;
-            Instance.DownloadModel.StartDownloadProcess(song, postProcessOptionsVideo as PostProcessValueObject);
+            Instance.DownloadModel.StartDownloadProcess(song, postProcessOptionsVideo);
         }
 
         public bool CanExecute(object parameter)
