@@ -210,7 +210,7 @@ namespace YouTubeSongDownloader.ViewModel.ValueObjects
         /// <summary>
         /// Applies the same rule as ExecuteYouTubeSearch.
         /// </summary>
-        public void FastFix()
+        public void StartSearchForCheckedTracks()
         {
             if (Tracks == null)
                 return;
