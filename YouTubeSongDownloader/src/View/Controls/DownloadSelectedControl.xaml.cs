@@ -16,8 +16,8 @@ namespace YouTubeSongDownloader.View.Controls {
         /// The panel shows only while this flag is true and the download list is non-empty; any
         /// change to the flag re-runs that test.
         /// </summary>
-        public static readonly DependencyProperty IsAddtionalTestValidProperty
-            = DependencyProperty.Register("IsAddtionalTestValid", typeof(bool), typeof(DownloadSelectedControl),
+        public static readonly DependencyProperty IsAdditionalTestValidProperty
+            = DependencyProperty.Register("IsAdditionalTestValid", typeof(bool), typeof(DownloadSelectedControl),
                 new PropertyMetadata(false, PropertyChangedCallback));
 
         private static void PropertyChangedCallback(DependencyObject dependencyObject,
@@ -25,9 +25,9 @@ namespace YouTubeSongDownloader.View.Controls {
             ((DownloadSelectedControl)dependencyObject).Check();
         }
 
-        public bool IsAddtionalTestValid {
-            get { return (bool)this.GetValue(IsAddtionalTestValidProperty); }
-            set { this.SetValue(IsAddtionalTestValidProperty, value); }
+        public bool IsAdditionalTestValid {
+            get { return (bool)this.GetValue(IsAdditionalTestValidProperty); }
+            set { this.SetValue(IsAdditionalTestValidProperty, value); }
         }
 
         public DownloadSelectedControl() {
@@ -66,7 +66,7 @@ namespace YouTubeSongDownloader.View.Controls {
             // The count comes from the main view model's download list, not from the data context
             // collection, so both are expected to be the same list.
             var downloadList = MainViewModel.Instance.DownloadModel.DownloadList;
-            this.Toggle(IsAddtionalTestValid && downloadList.Count != 0);
+            this.Toggle(IsAdditionalTestValid && downloadList.Count != 0);
         }
 
         private void Toggle(bool show) {
