@@ -24,7 +24,7 @@ namespace YouTubeSongDownloader.View.Controls
         /// </summary>
         private static void IsActiveChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((d as ErrorUserControl)).Toggle((bool)e.NewValue);
+            ((ErrorUserControl)d).Toggle((bool)e.NewValue);
 
             if ((bool)e.NewValue)
             {
