@@ -36,7 +36,7 @@ namespace YouTubeSongDownloader.ViewModel.Commands
             // Arguments are the language name followed by the quoted music folder and video
             // folder.
             Process.Start(
-                Getpath(),
+                GetPath(),
                 LordaNia.LanguageHelper.Instance.SelectedLanguage.LanguageName + " \"" +
                 Instance.Settings.MusicDownloadFolder + "\" " + "\"" +
                 Instance.Settings.VideoDownloadFolder + "\" ");
@@ -59,7 +59,7 @@ namespace YouTubeSongDownloader.ViewModel.Commands
 
                 // The argument order is language, item files, then the two folders.
                 Process.Start(
-                    Getpath(),
+                    GetPath(),
                     LordaNia.LanguageHelper.Instance.SelectedLanguage.LanguageName + additionalFiles +
                     " \"" + Instance.Settings.MusicDownloadFolder + "\" " + "\"" +
                     Instance.Settings.VideoDownloadFolder + "\"");
@@ -78,7 +78,7 @@ namespace YouTubeSongDownloader.ViewModel.Commands
         /// In debug mode the bare file name is used and resolved against the working directory;
         /// otherwise the path is built under the common application data folder.
         /// </summary>
-        private string Getpath()
+        private string GetPath()
         {
             var filePath = "GalteDex2.exe";
 
